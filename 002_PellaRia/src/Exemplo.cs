@@ -28,7 +28,7 @@ namespace PellaRia
                 // The settings array always has nine slots, laid out as in the column comments
                 // above the USB and TCP methods. A serial link fills only slot 0 with the port
                 // name.
-                quadatixDll.SetConfiguracoesNoRegistro(ETipoComunicacao.SERIAL, new string[] { nomePortaCom, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty,string.Empty });
+                quadatixDll.SetConfiguracoesNoRegistro(ETipoComunicacao.Serial, new string[] { nomePortaCom, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty,string.Empty });
                 // A new Comunicacao is created after the settings are written, so later calls go
                 // through an instance built after the change. PAF_ECF_COMM is set only in the
                 // constructor, not on these new instances.
@@ -67,7 +67,7 @@ namespace PellaRia
             {
                 // A TCP link leaves slots 0 to 2 empty and fills slots 3 to 8 with ip, porta,
                 // mascara, dns, gateway and the DHCP flag.
-                quadatixDll.SetConfiguracoesNoRegistro(ETipoComunicacao.TCP, new string[] { string.Empty, string.Empty , string.Empty,
+                quadatixDll.SetConfiguracoesNoRegistro(ETipoComunicacao.TCPIP, new string[] { string.Empty, string.Empty , string.Empty,
                                                                                         ip, porta, mascara, dns, gateway,
                                                                                        (dhcp ? "1" : "0") });
                 quadatixDll = new Comunicacao();
@@ -411,7 +411,7 @@ namespace PellaRia
         {
             try
             {
-                quadatixDll.SetCadastroDeCartao(ETipoCartao.CIELO, "14121634");
+                quadatixDll.SetCadastroDeCartao(ETipoCartao.Cliente, "14121634");
             }
             catch (Exception)
             {
@@ -423,7 +423,7 @@ namespace PellaRia
         {
             try
             {
-                quadatixDll.GetCadastroDeCartao("14121634", ETipoCartao.CIELO);
+                quadatixDll.GetCadastroDeCartao("14121634", ETipoCartao.Cliente);
             }
             catch (Exception)
             {
@@ -437,7 +437,7 @@ namespace PellaRia
             {
                 // This overload takes the card type first and a second string argument. The other
                 // overload takes the number first and the type second.
-                quadatixDll.GetCadastroDeCartao(ETipoCartao.CIELO, "1");
+                quadatixDll.GetCadastroDeCartao(ETipoCartao.Cliente, "1");
             }
             catch (Exception)
             {
@@ -449,7 +449,7 @@ namespace PellaRia
         {
             try
             {
-                quadatixDll.DeletaRegistroDeCartao("04121634", ETipoCartao.CIELO);
+                quadatixDll.DeletaRegistroDeCartao("04121634", ETipoCartao.Cliente);
             }
             catch (Exception)
             {
@@ -461,7 +461,7 @@ namespace PellaRia
         {
             try
             {
-                quadatixDll.DeletaRegistroDeCartao(ETipoCartao.CIELO, "1");
+                quadatixDll.DeletaRegistroDeCartao(ETipoCartao.Cliente, "1");
             }
             catch (Exception)
             {
@@ -474,7 +474,7 @@ namespace PellaRia
             try
             {
                 // This overload is given only the card type, with no number.
-                quadatixDll.DeletaRegistroDeCartao(ETipoCartao.CIELO);
+                quadatixDll.DeletaRegistroDeCartao(ETipoCartao.Cliente);
             }
             catch (Exception)
             {
@@ -487,7 +487,7 @@ namespace PellaRia
             try
             {
                 // Unlike the SetComunicacao methods, this passes a one-element array.
-                quadatixDll.SetConfiguracoesNoRegistro(ETipoComunicacao.SERIAL, new string[] { "COM1" });
+                quadatixDll.SetConfiguracoesNoRegistro(ETipoComunicacao.Serial, new string[] { "COM1" });
             }
             catch (Exception)
             {
@@ -705,7 +705,7 @@ namespace PellaRia
         {
             try
             {
-                quadatixDll.GetArquivoCartoes(ETipoCartao.CIELO);
+                quadatixDll.GetArquivoCartoes(ETipoCartao.Cliente);
             }
             catch (Exception)
             {
@@ -768,10 +768,10 @@ namespace PellaRia
                 var status = quadatixDll.StartGravacaoFirmware(fileInfo.Length);
                 // Firmware update order is StartGravacaoFirmware with the total file size, then
                 // SendPacoteFirmwareTest, then StopGravacaoFirmwareTest, then ExecuteFirmwareTest.
-                // Any status other than EXEC_SUCESSO aborts the update and asks for a restart.
-                if (status != EStatusGravacaoFirmware.EXEC_SUCESSO)
+                // Any status other than ComandoProcessadoComSucesso aborts the update and asks for a restart.
+                if (status != EStatusGravacaoFirmware.ComandoProcessadoComSucesso)
                 {
-                    if (status == EStatusGravacaoFirmware.TAMANHOINVALIDO)
+                    if (status == EStatusGravacaoFirmware.TamanhoMaiorQueOSuportadoPelaMemoria)
                     {
                         throw new Exception("O tamanho do arquivo é maior do que o suportado pela memória. Reinicie a operação.");
                     }
@@ -820,8 +820,8 @@ namespace PellaRia
                         Tamanho -= pedaco;
                         // enviar o buffer 
                         var tentativas = 0;
-                        var status = EStatusGravacaoFirmware.EXEC_SUCESSO;
-                        // Only PACOTEPERDIDO is retried, with at most 4 sends of the same buffer
+                        var status = EStatusGravacaoFirmware.ComandoProcessadoComSucesso;
+                        // Only PerdaDePacote is retried, with at most 4 sends of the same buffer
                         // and the same counter. Any other status leaves the loop after the first
                         // send. If the fourth try is still lost, the error below is raised.
                         do
@@ -829,19 +829,19 @@ namespace PellaRia
                             // contador de envios, se passar de 4 tentativas erro.
                             status = quadatixDll.SendPacoteFirmware(dadosBuffer, contadorDePacotes, false);
                             tentativas++;
-                        } while (status == EStatusGravacaoFirmware.PACOTEPERDIDO && tentativas < 4);
+                        } while (status == EStatusGravacaoFirmware.PerdaDePacote && tentativas < 4);
 
-                        if (status != EStatusGravacaoFirmware.EXEC_SUCESSO)
+                        if (status != EStatusGravacaoFirmware.ComandoProcessadoComSucesso)
                         {
                             switch (status)
                             {
-                                case EStatusGravacaoFirmware.PONTEIROINICIALIZADO:
+                                case EStatusGravacaoFirmware.PonteiroDeMemoriaNaoInicializado:
                                     throw new Exception("O ponteiro de memória não foi inicializado. Reinicie a operação.");
-                                case EStatusGravacaoFirmware.MEMORIACHEIA:
+                                case EStatusGravacaoFirmware.MemoriaCheia:
                                     throw new Exception("A memória esta cheia. Reinicie a operação.");
-                                case EStatusGravacaoFirmware.PACOTEPERDIDO:
+                                case EStatusGravacaoFirmware.PerdaDePacote:
                                     throw new Exception("Houve perda de pacotes durante o envio. Reinicie a operação.");
-                                case EStatusGravacaoFirmware.ERRODEMEMORIA:
+                                case EStatusGravacaoFirmware.ErroDeGravacaoDeMemoria:
                                     throw new Exception("Erro ao efetuar a gravação do firmware na memória. Reinicie a operação.");
                                 default:
                                     throw new Exception("Erro durante a gravação do novo firmware. Reinicie a operação.");
@@ -876,11 +876,11 @@ namespace PellaRia
             {
                 // encerrar o envio do firmware
                 var statusEnvio = quadatixDll.StopGravacaoFirmware();
-                if (statusEnvio != EStatusGravacaoFirmware.EXEC_SUCESSO)
+                if (statusEnvio != EStatusGravacaoFirmware.ComandoProcessadoComSucesso)
                 {
-                    // SEM_IMAGENS gets its own message because it means no new application reached
+                    // NaoExisteAplicativoNovoNaMemoria gets its own message because it means no new application reached
                     // the memory. Every other failure shares the generic message.
-                    if (statusEnvio == EStatusGravacaoFirmware.SEM_IMAGENS)
+                    if (statusEnvio == EStatusGravacaoFirmware.NaoExisteAplicativoNovoNaMemoria)
                     {
                         throw new Exception("Não existe aplicativo novo na memória. Reinicie a operação.");
                     }
@@ -903,27 +903,27 @@ namespace PellaRia
                 // executar o firmware novo no concentrador...
 
                 bool aguarda = true;
-                var status = EStatusGravacaoFirmware.EXECUTANDO;
+                var status = EStatusGravacaoFirmware.CalculandoCheck;
                 // This polls ExecuteFirmware with no delay and no attempt limit. It loops for as
-                // long as the controller keeps reporting EXECUTANDO.
+                // long as the controller keeps reporting CalculandoCheck.
                 do
                 {
                     status = quadatixDll.ExecuteFirmware();
-                    if (status != EStatusGravacaoFirmware.EXECUTANDO)
+                    if (status != EStatusGravacaoFirmware.CalculandoCheck)
                     {
                         aguarda = false;
                     }
                 } while (aguarda);
 
-                // Only EXEC_SUCESSO returns normally. Every other final status, including ones not
+                // Only ComandoProcessadoComSucesso returns normally. Every other final status, including ones not
                 // listed, becomes an exception.
                 switch (status)
                 {
-                    case EStatusGravacaoFirmware.ERRODEMEMORIA:
+                    case EStatusGravacaoFirmware.ErroDeGravacaoDeMemoria:
                         throw new Exception("Erro de gravação de memória. Reinicie a operação.");
-                    case EStatusGravacaoFirmware.SEM_IMAGENS:
+                    case EStatusGravacaoFirmware.NaoExisteAplicativoNovoNaMemoria:
                         throw new Exception("Não existe aplicativo novo na memória. Reinicie a operação.");
-                    case EStatusGravacaoFirmware.EXEC_SUCESSO:
+                    case EStatusGravacaoFirmware.ComandoProcessadoComSucesso:
                         break;
                     default:
                         throw new Exception("Erro ao iniciar o novo firmware. Reinicie a operação.");

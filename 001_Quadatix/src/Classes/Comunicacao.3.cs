@@ -557,7 +557,7 @@ namespace Quadatix.Classes
                             ret = true;
                             for (var i = 0; i < 4; i++)
                             {
-                                if (BytesRecebidos[i + 8] != array[i])
+                                if (BytesRecebidos[i + 9] != array[i])
                                     ret = false;
                             }
                             return ret;
