@@ -71,13 +71,13 @@ namespace Quadatix.Classes
             // Amounts come as whole numbers and are scaled once, so no text is parsed: value
             // 00 00 12 34 is 12.34, litres 00 00 20 50 are 2.050 and price 00 00 45 99 with 3
             // places is 4.599.
-            abastecimento.ValorAbastecido = GetBCDDoAbastecimento(19, 4) / 100.0;
-            abastecimento.LitrosAbastecidos = GetBCDDoAbastecimento(23, 4) / Math.Pow(10, abastecimento.CasaDecimalLitro);
+            abastecimento.ValorAbastecido = GetNumeroBCD(19, 4) / 100.0;
+            abastecimento.LitrosAbastecidos = GetNumeroBCD(23, 4) / Math.Pow(10, abastecimento.CasaDecimalLitro);
             abastecimento.CasaDecimalValorPorLitro = BytesRecebidos[31];
             abastecimento.Bico.VirgulaPU = abastecimento.CasaDecimalValorPorLitro;
-            abastecimento.ValorPorLitro = GetBCDDoAbastecimento(27, 4) / Math.Pow(10, abastecimento.CasaDecimalValorPorLitro);
+            abastecimento.ValorPorLitro = GetNumeroBCD(27, 4) / Math.Pow(10, abastecimento.CasaDecimalValorPorLitro);
             abastecimento.Bico.ValorPorLitro = abastecimento.ValorPorLitro;
-            abastecimento.Bico.EncerranteLitro = GetTextoDecimalDoAbastecimento(GetBCDDoAbastecimento(32, 5), abastecimento.CasaDecimalLitro);
+            abastecimento.Bico.EncerranteLitro = GetTextoDecimal(GetNumeroBCD(32, 5), abastecimento.CasaDecimalLitro);
 
             abastecimento.CartaoFuncionario = GetCartaoDoAbastecimento(37, ETipoCartao.Funcionario);
             abastecimento.CartaoCliente = GetCartaoDoAbastecimento(41, ETipoCartao.Cliente);
@@ -87,8 +87,8 @@ namespace Quadatix.Classes
 
             if (comEncerrantes)
             {
-                abastecimento.Bico.EncerranteLitroInicial = GetTextoDecimalDoAbastecimento(GetBCDDoAbastecimento(55, 5), abastecimento.CasaDecimalLitro);
-                abastecimento.Bico.EncerranteValor = GetTextoDecimalDoAbastecimento(GetBCDDoAbastecimento(60, 5), 2);
+                abastecimento.Bico.EncerranteLitroInicial = GetTextoDecimal(GetNumeroBCD(55, 5), abastecimento.CasaDecimalLitro);
+                abastecimento.Bico.EncerranteValor = GetTextoDecimal(GetNumeroBCD(60, 5), 2);
             }
 
             if (comID)
@@ -97,30 +97,12 @@ namespace Quadatix.Classes
             return abastecimento;
         }
 
-        private long GetBCDDoAbastecimento(int inicio, int quantidade)
-        {
-            long valor = 0;
-            for (int i = inicio; i < inicio + quantidade; i++)
-                valor = (valor * 100) + operacao.BCDToInt(BytesRecebidos[i]);
-            return valor;
-        }
-
         private long GetInteiroDoAbastecimento(int inicio, int quantidade)
         {
             long valor = 0;
             for (int i = inicio; i < inicio + quantidade; i++)
                 valor = (valor << 8) | BytesRecebidos[i];
             return valor;
-        }
-
-        /// <summary>
-        /// A total as text with a comma and no thousands separator, so 12345678 ml give
-        /// "12345,678", which double.Parse reads under the Brazilian culture.
-        /// </summary>
-        private string GetTextoDecimalDoAbastecimento(long valor, int casas)
-        {
-            long divisor = (long)Math.Pow(10, casas);
-            return string.Format("{0},{1}", valor / divisor, (valor % divisor).ToString().PadLeft(casas, '0'));
         }
 
         /// <summary>

@@ -102,7 +102,7 @@ namespace Quadatix.Classes
                 SetInicioDoFrame(comando, 0);
                 SetFimDoFrame();
 
-                return GetStatusDoAckDeBico(comando) == EStatusComando.ComandoProcessadoComSucesso;
+                return AguardeConfirmacaoDoConcentrador(comando) == EStatusComando.ComandoProcessadoComSucesso;
             }
             catch (Exception ex)
             {
@@ -158,9 +158,9 @@ namespace Quadatix.Classes
                             // price with the VirgulaPU of byte 21, each as eight BCD digits.
                             // For example 00 00 12 34 is 12,34.
                             bico.VirgulaPU = BytesRecebidos[21];
-                            bico.ValorNaBomba = GetValorBCDDoBico(9) / 100.0;
-                            bico.LitrosNaBomba = GetValorBCDDoBico(13) / Math.Pow(10, bico.VirgulaLitro);
-                            bico.ValorPorLitro = GetValorBCDDoBico(17) / Math.Pow(10, bico.VirgulaPU);
+                            bico.ValorNaBomba = GetNumeroBCD(9, 4) / 100.0;
+                            bico.LitrosNaBomba = GetNumeroBCD(13, 4) / Math.Pow(10, bico.VirgulaLitro);
+                            bico.ValorPorLitro = GetNumeroBCD(17, 4) / Math.Pow(10, bico.VirgulaPU);
 
                             // Bytes 22 to 25 are the card code as hex pairs and byte 26 its
                             // type. All zero means no card at the reader.
@@ -251,7 +251,7 @@ namespace Quadatix.Classes
             }
             SetFimDoFrame();
 
-            return GetStatusDoAckDeBico(comando);
+            return AguardeConfirmacaoDoConcentrador(comando);
         }
 
         /// <summary>
@@ -295,34 +295,6 @@ namespace Quadatix.Classes
             }
 
             return null;
-        }
-
-        /// <summary>
-        /// Sends the frame already in ByteArray and returns the status of the "SC" acknowledgement
-        /// of comando, or ErroNoProcessamento when none arrives.
-        /// </summary>
-        private EStatusComando GetStatusDoAckDeBico(string comando)
-        {
-            if (ComunicacaoConcentrador("SC", 2, true, true) && VerifiqueSeRetornoEhValido("SC") && RetornoComunicacao.Substring(6, 2).Equals(comando))
-            {
-                return GetStatusProcessamento(RetornoComunicacao[8].ToString());
-            }
-
-            return EStatusComando.ErroNoProcessamento;
-        }
-
-        /// <summary>
-        /// Eight BCD digits in the four reply bytes from indice: 00 01 23 45 gives 12345.
-        /// </summary>
-        private long GetValorBCDDoBico(int indice)
-        {
-            long valor = 0;
-            for (int i = indice; i < indice + 4; i++)
-            {
-                valor = (valor * 100) + operacao.BCDToInt(BytesRecebidos[i]);
-            }
-
-            return valor;
         }
 
         #endregion

@@ -74,22 +74,6 @@ namespace Quadatix.Classes
         }
 
         /// <summary>
-        /// Sends the set command built in ByteArray and returns the status of the "SC"
-        /// acknowledgement that echoes its letters, or ErroNoProcessamento without one.
-        /// </summary>
-        private Enumeracoes.EStatusComando EnvieCadastroDeCartao(string comando)
-        {
-            if (ComunicacaoConcentrador("SC", 2, true, true))
-            {
-                if (VerifiqueSeRetornoEhValido("SC") && RetornoComunicacao.Substring(6, 2).Equals(comando))
-                {
-                    return GetStatusProcessamento(RetornoComunicacao[8].ToString());
-                }
-            }
-            return Enumeracoes.EStatusComando.ErroNoProcessamento;
-        }
-
-        /// <summary>
         /// Reads the cards of one type in batches (LF, or L4 when comNome). Each 'L' reply holds
         /// [7] the number of cards, then per card two address bytes and the record that
         /// GetCartaoDoRetorno reads. Every batch is confirmed before the next 'I'; 'f' ends the
@@ -161,7 +145,7 @@ namespace Quadatix.Classes
                 SetCodigoDoCartao(codigo, 7);
                 SetFimDoFrame();
 
-                return EnvieCadastroDeCartao(comando);
+                return AguardeConfirmacaoDoConcentrador(comando);
             }
             catch (Exception ex)
             {
@@ -183,7 +167,7 @@ namespace Quadatix.Classes
                 SetNomeDoCartao(nome, 11);
                 SetFimDoFrame();
 
-                return EnvieCadastroDeCartao(comando);
+                return AguardeConfirmacaoDoConcentrador(comando);
             }
             catch (Exception ex)
             {
@@ -318,7 +302,7 @@ namespace Quadatix.Classes
                 SetCodigoDoCartao(codigo, 7);
                 SetFimDoFrame();
 
-                return EnvieCadastroDeCartao(comando);
+                return AguardeConfirmacaoDoConcentrador(comando);
             }
             catch (Exception ex)
             {
@@ -339,7 +323,7 @@ namespace Quadatix.Classes
                 SetEnderecoDoCartao(endereco, 7);
                 SetFimDoFrame();
 
-                return EnvieCadastroDeCartao(comando);
+                return AguardeConfirmacaoDoConcentrador(comando);
             }
             catch (Exception ex)
             {
@@ -359,7 +343,7 @@ namespace Quadatix.Classes
                 ByteArray[6] = Convert.ToByte(tipo);
                 SetFimDoFrame();
 
-                return EnvieCadastroDeCartao(comando);
+                return AguardeConfirmacaoDoConcentrador(comando);
             }
             catch (Exception ex)
             {

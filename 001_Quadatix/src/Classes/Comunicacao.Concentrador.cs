@@ -7,25 +7,6 @@ namespace Quadatix.Classes
         #region Métodos Privados
 
         /// <summary>
-        /// Waits for the "SC" acknowledgement of a set command already in ByteArray. Sends once;
-        /// ErroNoProcessamento when no acknowledgement echoing the command comes back.
-        /// </summary>
-        private Enumeracoes.EStatusComando AguardeConfirmacaoDoConcentrador(string comando)
-        {
-            //Enviar comando
-            if (ComunicacaoConcentrador("SC", 2, true, true))
-            {
-                // The acknowledgement echoes the command letters at indexes 6 and 7 and carries
-                // its status at index 8.
-                if (VerifiqueSeRetornoEhValido("SC") && BytesRecebidos.Count >= 11 && RetornoComunicacao.Substring(6, 2).Equals(comando))
-                {
-                    return GetStatusProcessamento(RetornoComunicacao[8].ToString());
-                }
-            }
-            return Enumeracoes.EStatusComando.ErroNoProcessamento;
-        }
-
-        /// <summary>
         /// Three bytes from inicio as a dotted version, so bytes 3, 2, 7 give "3.2.7".
         /// </summary>
         private string LeiaVersaoDoConcentrador(int inicio)

@@ -21,16 +21,7 @@ namespace Quadatix.Classes
             Array.Copy(dados, 0, ByteArray, 6, dados.Length);
             SetFimDoFrame();
 
-            //Enviar comando
-            if (ComunicacaoConcentrador("SC", 2, true, true))
-            {
-                // The acknowledgement counts only if it echoes the letters sent at 6 and 7.
-                if (VerifiqueSeRetornoEhValido("SC") && RetornoComunicacao.Substring(6, 2).Equals(comando))
-                {
-                    return GetStatusProcessamento(RetornoComunicacao[8].ToString());
-                }
-            }
-            return EStatusComando.ErroNoProcessamento;
+            return AguardeConfirmacaoDoConcentrador(comando);
         }
 
         /// <summary>

@@ -493,6 +493,45 @@ namespace Quadatix.Classes
             return BytesRecebidos.Count >= 8 && GetCheck(BytesRecebidos) == BytesRecebidos[BytesRecebidos.Count - 2] && RetornoComunicacao.Substring(3, 2).Equals(comando);
         }
 
+        /// <summary>
+        /// Sends the set command already in ByteArray once and returns the status of the "SC"
+        /// acknowledgement that echoes its letters at [6][7]; ErroNoProcessamento without one.
+        /// There is no retry: a preset whose acknowledgement was lost would be carried out twice.
+        /// </summary>
+        private EStatusComando AguardeConfirmacaoDoConcentrador(string comando)
+        {
+            //Enviar comando
+            if (ComunicacaoConcentrador("SC", 2, true, true) && VerifiqueSeRetornoEhValido("SC") && BytesRecebidos.Count >= 11 && RetornoComunicacao.Substring(6, 2).Equals(comando))
+            {
+                return GetStatusProcessamento(RetornoComunicacao[8].ToString());
+            }
+            return EStatusComando.ErroNoProcessamento;
+        }
+
+        /// <summary>
+        /// Reads quantidadeDeBytes BCD bytes of the reply from index inicio as one number: 00 00
+        /// 25 99 gives 2599.
+        /// </summary>
+        private long GetNumeroBCD(int inicio, int quantidadeDeBytes)
+        {
+            long numero = 0;
+            for (int i = 0; i < quantidadeDeBytes; i++)
+            {
+                numero = (numero * 100) + operacao.BCDToInt(BytesRecebidos[inicio + i]);
+            }
+            return numero;
+        }
+
+        /// <summary>
+        /// A whole number of units as text with casas decimals, a comma and no thousands
+        /// separator, whatever the culture: 12345678 with 3 gives "12345,678".
+        /// </summary>
+        private string GetTextoDecimal(long valor, int casas)
+        {
+            long divisor = (long)Math.Pow(10, casas);
+            return string.Format("{0},{1}", valor / divisor, (valor % divisor).ToString().PadLeft(casas, '0'));
+        }
+
         private EStatusComando GetStatusProcessamento(string status)
         {
             switch (status)

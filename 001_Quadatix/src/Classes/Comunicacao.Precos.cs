@@ -30,41 +30,6 @@ namespace Quadatix.Classes
         }
 
         /// <summary>
-        /// Reads quantidadeDeBytes BCD bytes of the reply from index inicio as one number: 00 00
-        /// 25 99 gives 2599.
-        /// </summary>
-        private long GetNumeroBCD(int inicio, int quantidadeDeBytes)
-        {
-            long numero = 0;
-            for (int i = 0; i < quantidadeDeBytes; i++)
-            {
-                numero = (numero * 100) + operacao.BCDToInt(BytesRecebidos[inicio + i]);
-            }
-            return numero;
-        }
-
-        /// <summary>
-        /// Sends the frame built in ByteArray once and returns the status of the "SC"
-        /// acknowledgement that echoes comando. There is no retry: a preset that was carried out
-        /// but whose acknowledgement was lost would be fuelled twice.
-        /// </summary>
-        private EStatusComando GetStatusDoAjuste(string comando)
-        {
-            //Enviar comando
-            if (ComunicacaoConcentrador("SC", 2, true, true))
-            {
-                char checkCalculadoDoRetorno = Convert.ToChar(GetCheck(BytesRecebidos));
-                char checkRetornadoDoConcentrador = Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
-                string comandoRetornado = RetornoComunicacao.Substring(6, 2);
-                if (checkCalculadoDoRetorno == checkRetornadoDoConcentrador && comandoRetornado.Equals(comando))
-                {
-                    return GetStatusProcessamento(RetornoComunicacao[8].ToString());
-                }
-            }
-            return EStatusComando.ErroNoProcessamento;
-        }
-
-        /// <summary>
         /// Asks for one nozzle's record with a get command whose only data byte is the nozzle
         /// number, with up to three sends as in GetPrecoDoBicoNivel. Returns true when a record
         /// of tamanho data bytes for that nozzle arrived; a one-byte 'p' or 'e' reply throws.
@@ -146,8 +111,8 @@ namespace Quadatix.Classes
                 return new Bico
                 {
                     Numero = numeroBico,
-                    EncerranteLitro = string.Format("{0},{1:000}", litros / 1000, litros % 1000),
-                    EncerranteValor = string.Format("{0},{1:00}", valor / 100, valor % 100)
+                    EncerranteLitro = GetTextoDecimal(litros, 3),
+                    EncerranteValor = GetTextoDecimal(valor, 2)
                 };
             }
             catch (Exception ex)
@@ -236,7 +201,7 @@ namespace Quadatix.Classes
                 SetDigitosBCD(valorBico, 7, 4);
                 SetFimDoFrame();
 
-                return GetStatusDoAjuste(comando);
+                return AguardeConfirmacaoDoConcentrador(comando);
             }
             catch (Exception ex)
             {
@@ -314,7 +279,7 @@ namespace Quadatix.Classes
                 ByteArray[6] = Convert.ToByte(numeroBico);
                 SetFimDoFrame();
 
-                return GetStatusDoAjuste(comando);
+                return AguardeConfirmacaoDoConcentrador(comando);
             }
             catch (Exception ex)
             {
@@ -340,7 +305,7 @@ namespace Quadatix.Classes
                 ByteArray[6] = Convert.ToByte(numeroBico);
                 SetFimDoFrame();
 
-                return GetStatusDoAjuste(comando);
+                return AguardeConfirmacaoDoConcentrador(comando);
             }
             catch (Exception ex)
             {
@@ -371,7 +336,7 @@ namespace Quadatix.Classes
                 SetDigitosBCD(LimiteLitros, 12, 4);
                 SetFimDoFrame();
 
-                return GetStatusDoAjuste(comando);
+                return AguardeConfirmacaoDoConcentrador(comando);
             }
             catch (Exception ex)
             {
@@ -407,7 +372,7 @@ namespace Quadatix.Classes
                 SetDigitosBCD(LimiteLitros, 15, 4);
                 SetFimDoFrame();
 
-                return GetStatusDoAjuste(comando);
+                return AguardeConfirmacaoDoConcentrador(comando);
             }
             catch (Exception ex)
             {
@@ -455,7 +420,7 @@ namespace Quadatix.Classes
                 SetDigitosBCD(valorAbastecimento, 7, 4);
                 SetFimDoFrame();
 
-                return GetStatusDoAjuste(comando);
+                return AguardeConfirmacaoDoConcentrador(comando);
             }
             catch (Exception ex)
             {
@@ -483,7 +448,7 @@ namespace Quadatix.Classes
                 SetDigitosBCD(litrosAbastecimento, 7, 4);
                 SetFimDoFrame();
 
-                return GetStatusDoAjuste(comando);
+                return AguardeConfirmacaoDoConcentrador(comando);
             }
             catch (Exception ex)
             {
