@@ -167,6 +167,8 @@ namespace Quadatix.Stubs
             if (campo == 'C') a.CartaoCliente = id;
             if (campo == 'V') a.CartaoVeiculo = id;
             if (campo == 'M') a.CartaoMotorista = id;
+            // The ID of LiberaAbasteceID is also the one the PT read gives.
+            if (id != null) IDsAbastecimentos[a.Endereco] = System.Convert.ToInt32(id, 16);
             Abastecimentos.Add(a);
 
             b.EncerranteLitros = a.EncerranteFinal;

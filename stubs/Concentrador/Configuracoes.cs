@@ -37,8 +37,9 @@ namespace Quadatix.Stubs
         // The image received; after a good stop, cut to the announced size.
         public readonly List<byte> Firmware = new List<byte>();
         public int PacotesFirmware;
-        // The index of a packet to drop once (answered 'I', PerdaDePacote), -1 none.
+        // The index of a packet to drop PerdasDoPacote times (answered 'I', PerdaDePacote), -1 none.
         public int PerderPacote = -1;
+        public int PerdasDoPacote = 1;
         // A whole image waits to be executed.
         public bool FirmwareGravado;
         public bool FirmwareExecutado;
@@ -159,7 +160,7 @@ namespace Quadatix.Stubs
                     int pacote = d[1];
                     if (pacote == PerderPacote)
                     {
-                        PerderPacote = -1;
+                        if (--PerdasDoPacote == 0) PerderPacote = -1;
                         return 'I';
                     }
                     // Packets come in order, the index counting from 0 and wrapping after 255.

@@ -144,7 +144,7 @@ namespace Quadatix.Tests
         }
 
         [Fact]
-        public void Exemplo_PacotePerdidoUmaVez_Reenviado()
+        public void Exemplo_PacotePerdido_ReenviadoAteQuatroVezes()
         {
             f.Controlador.PerderPacote = 1;
             byte[] imagem = Enumerable.Range(0, 450).Select(i => (byte)i).ToArray();
@@ -155,6 +155,15 @@ namespace Quadatix.Tests
                 Assert.Equal(-1, f.Controlador.PerderPacote);
                 Assert.Equal(3, f.Controlador.PacotesFirmware);
                 Assert.Equal(imagem, f.Controlador.Firmware.ToArray());
+
+                // Lost on all four sends: the upload stops there.
+                f.Controlador.PerderPacote = 1;
+                f.Controlador.PerdasDoPacote = 4;
+                var exemplo = new PellaRia.Exemplo();
+                exemplo.StartGravacaoFirmwareTest(caminho);
+                var perda = Assert.Throws<Exception>(() => exemplo.SendPacoteFirmwareTest(caminho));
+                Assert.StartsWith("Houve perda de pacotes", perda.Message);
+                Assert.Equal(-1, f.Controlador.PerderPacote);
             });
         }
 
