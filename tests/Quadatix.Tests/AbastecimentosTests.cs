@@ -153,13 +153,15 @@ namespace Quadatix.Tests
         [Fact]
         public void LeStReduzida_FormasEmTextoDoMesmoRegistro()
         {
-            Adicione();
+            var a = Adicione();
+            a.Valor = 5000;
+            a.PrecoUnitario = 4590;
             var com = f.NovaComunicacao();
 
             // Value 6, litres 6, price 4, places 2, "0000", nozzle, day, hour, minute, check.
             string reduzida = com.LeStReduzida();
             Assert.Equal(32, reduzida.Length);
-            Assert.Equal("001234", reduzida.Substring(0, 6));
+            Assert.Equal("005000" + "002683" + "4590", reduzida.Substring(0, 16));
             Assert.Equal("03" + "0000" + "01050907", reduzida.Substring(16, 14));
 
             // None of them confirms, so all give the same record.

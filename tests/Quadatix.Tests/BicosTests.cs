@@ -124,26 +124,26 @@ namespace Quadatix.Tests
         public void Visualizacao_BicosOcupados()
         {
             Status(1, 'L');
-            Status(7, 'O', 12.345);
+            Status(7, 'O', 3.2);
             var c = f.NovaComunicacao();
 
             string dados = null;
-            Assert.Equal("07012345", c.STVisualizacao(ref dados));
-            Assert.Equal("07012345", dados);
+            Assert.Equal("07003200", c.STVisualizacao(ref dados));
+            Assert.Equal("07003200", dados);
 
             OnLine on = c.LeVisualizacao();
             Assert.Equal(new[] { "00", "01", "00", "07" }, new[] { on.Bico[0], on.Bico[1], on.Bico[2], on.Bico[7] });
-            Assert.Equal(12.345, on.Litragem[7], 6);
+            Assert.Equal(3.2, on.Litragem[7], 6);
 
             VBOnline vb = c.VBLeVisualizacao();
             Assert.Equal("07", vb.Bico[7]);
-            Assert.Equal(12.345, vb.Volumne[7], 6);
+            Assert.Equal(3.2, vb.Volumne[7], 6);
 
             var vis = new visualizacao();
             c.CobLeVis(ref vis);
-            Assert.Equal("07012345", vis.stfull);
+            Assert.Equal("07003200", vis.stfull);
 
-            Assert.Equal("07012345", c.LePart('V'));
+            Assert.Equal("07003200", c.LePart('V'));
             Assert.Equal("LfffffO", c.LePart('S').Substring(0, 7));
             Assert.Equal(string.Empty, c.LePart('X'));
         }

@@ -44,12 +44,15 @@ namespace Quadatix.Tests
             Assert.Equal(Error.None, delphi.Preset("3", 51.29));
             string registro = delphi.LeStringAbVB();
             Assert.Equal(32, registro.Length);
-            Assert.Equal("005129" + "000010" + "5129" + "03" + "0000" + "03", registro.Substring(0, 24));
+            Assert.Equal("005129" + "010000" + "5129" + "03" + "0000" + "03", registro.Substring(0, 24));
             string dados = string.Empty;
             Assert.Equal(registro, delphi.LeStringAb(ref dados));
             Assert.Equal(registro, dados);
             Assert.Equal(registro, delphi.LeStRegistro(f.Controlador.Abastecimentos[0].Endereco));
             Assert.Equal("10000", delphi.LeSTEncerrante("L", "3").Replace(",", "").TrimStart('0'));
+            Error erro = Error.ErroString;
+            delphi.RefPreset("3", 50.0, ref erro);
+            Assert.Equal(5000, f.Controlador.Abastecimentos[1].Valor);
 
             delphi.Dispose();
             Assert.Throws<NullReferenceException>(() => delphi.TestarComunicacao());

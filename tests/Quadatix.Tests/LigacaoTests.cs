@@ -140,11 +140,12 @@ namespace Quadatix.Tests
             comunicacao.FecharComunicacaoPorta();
             Assert.Throws<Exception>(() => comunicacao.ComunicacaoConcentrador("TE", 1, false, true));
 
-            // StopComm ends the wait at once; StartComm lets the next call through.
+            // StopComm ends the wait at once and sends nothing; StartComm lets the next call through.
             comunicacao.StopComm();
             Assert.False(comunicacao.ComunicacaoConcentrador("TE"));
+            Assert.Equal(EStatusComando.ErroNoProcessamento, comunicacao.SetIDConcentrador(55));
             comunicacao.StartComm();
-            Assert.True(comunicacao.ComunicacaoConcentrador("TE"));
+            Assert.Equal(1, comunicacao.GetVersaoConcentrador().ID);
 
             comunicacao.AbrirComunicacaoPorta();
             comunicacao.ResetDevice();

@@ -166,7 +166,7 @@ namespace Quadatix.Tests
             Assert.Equal(Error.None, c.CobPreset("030500"));
 
             var a = f.Controlador.Abastecimentos;
-            Assert.Equal(new long[] { 5000, 5198, 125, 1000, 20, 500 }, a.Select(x => x.Valor).ToArray());
+            Assert.Equal(new long[] { 5000, 5198, 1250, 1000, 2000, 500 }, a.Select(x => x.Valor).ToArray());
             Assert.Equal(19238, a[0].Litros);
             Assert.Equal(20000, a[1].Litros);
             Assert.All(a, x => Assert.Equal(3, x.Bico));
@@ -213,8 +213,8 @@ namespace Quadatix.Tests
             Assert.Equal(Error.None, new PellaRia.Exemplo().Preset("1", 100.0));
             var a = Assert.Single(f.Controlador.Abastecimentos);
             Assert.Equal(1, a.Bico);
-            Assert.Equal(100, a.Valor);
-            Assert.Equal(385, a.Litros);
+            Assert.Equal(10000, a.Valor);
+            Assert.Equal(38476, a.Litros);
         }
 
         [Fact]

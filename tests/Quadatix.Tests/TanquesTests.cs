@@ -30,6 +30,7 @@ namespace Quadatix.Tests
             SMedidor t = f.NovaComunicacao().GetStatusTank(2);
 
             Assert.False(t.ErroLeitura);
+            Assert.True(t.TanqueAtivo);
             Assert.Equal(2, t.NumeroTanque);
             Assert.Equal(123456, t.CombustivelLitros);
             Assert.Equal(1500, t.CombustivelMilimetros);
@@ -215,6 +216,18 @@ namespace Quadatix.Tests
             Assert.False(f.NovaComunicacao().ConfirmaRegFrota('A', 1, 8));
 
             Assert.Single(f.Controlador.RegistrosFrota);
+        }
+
+        [Fact]
+        public void ConfirmaRegFrota_RespostaCurta_Repetida()
+        {
+            f.Controlador.RegistrosFrota.Add(Registro);
+            int pedidos = 0;
+            var responder = f.Controlador.Comandos["CR"];
+            f.Controlador.Comandos["CR"] = q => pedidos++ == 0 ? f.Controlador.Quadro("CR", (byte)'C', (byte)'R', (byte)'A', 0) : responder(q);
+
+            Assert.True(f.NovaComunicacao().ConfirmaRegFrota('A', 1, 7));
+            Assert.Equal(2, pedidos);
         }
 
         #endregion

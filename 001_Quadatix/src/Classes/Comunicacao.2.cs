@@ -584,6 +584,7 @@ namespace Quadatix.Classes
                                     Tmp.CombustivelTemperatura = ((double)temp / 10);
                                 else
                                     Tmp.CombustivelTemperatura = temp;
+                                Tmp.TanqueAtivo = true;
                                 Tmp.ErroLeitura = false;
                             }
                             else

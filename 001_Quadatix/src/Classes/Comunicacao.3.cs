@@ -230,9 +230,9 @@ namespace Quadatix.Classes
                    status = Error.None;
                 }
 
-                // valor.ToString() follows the current culture and drops trailing zeros, so 12.5
-                // sends "125" and 12.05 sends "1205". The digit count is not fixed.
-                switch (SetValorAbastecimento(int.Parse(bico), valor.ToString().Replace(",", ".").Replace(".","")))
+                // The value goes out as centavos, with two decimals whatever the culture: 12.5
+                // sends "1250" and 12.05 sends "1205".
+                switch (SetValorAbastecimento(int.Parse(bico), valor.ToString("0.00").Replace(",", ".").Replace(".","")))
                 {
                     case EStatusComando.ComandoProcessadoComSucesso:
                         status = Error.None;
@@ -551,7 +551,7 @@ namespace Quadatix.Classes
                         // A reply that fails the check, the "CR" command, the length or the file
                         // type is retried. Once these pass, any mismatch in the four ID bytes
                         // returns false without another try.
-                        if (check == checkRetorno && comando == "CR" && BytesRecebidos.Count > 11 &&
+                        if (check == checkRetorno && comando == "CR" && BytesRecebidos.Count > 12 &&
                             Convert.ToChar(RetornoComunicacao[8]) == Arquivo)
                         {
                             ret = true;

@@ -346,8 +346,9 @@ namespace Quadatix.Classes
                 BytesRecebidos = new List<byte>();
                 RetornoComunicacao = string.Empty;
 
+                // After StopComm nothing is sent until StartComm.
                 TX = true;
-                Escrever(ByteArray);
+                if (!bstop) Escrever(ByteArray);
                 TX = false;
 
                 RX = true;

@@ -43,11 +43,12 @@ namespace Quadatix.Classes
                     if (bico == null) continue;
                     if (bico.Status == Enumeracoes.EStatusBico.Ocupado)
                     {
-                        // Both separators are stripped so only digits remain, whatever the
-                        // culture. For example, nozzle 7 with 12,345 gives "12345", padded to
-                        // "012345", and the entry "07012345". Longer values keep only their last
+                        // The litres are printed with the nozzle's litre decimals, then both
+                        // separators are stripped so only digits remain, whatever the culture.
+                        // For example, nozzle 7 with 3,2 L gives "3,200", then "3200", padded to
+                        // "003200", and the entry "07003200". Longer values keep only their last
                         // six digits.
-                        string litros = bico.LitrosNaBomba.ToString().Replace(",", ".").Replace(".", "").PadLeft(6, '0');
+                        string litros = bico.LitrosNaBomba.ToString("F" + bico.VirgulaLitro).Replace(",", ".").Replace(".", "").PadLeft(6, '0');
                         int inicio = litros.Length - 6;
                         visualizacao += string.Format("{0}{1}", bico.Numero.ToString("00"), litros.Substring(inicio, 6));
                     }

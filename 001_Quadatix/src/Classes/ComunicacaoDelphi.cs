@@ -192,9 +192,9 @@ namespace Quadatix.Classes
                     // minute 2. Each field is left-padded with zeros and then cut to its first N
                     // characters, so longer values lose digits on the right. For example, value
                     // 12,34 becomes "1234", then "001234", while 1234567 becomes "123456".
-                    strRetorno = dados.ValorAbastecido.ToString().Replace(",", "").PadLeft(6, '0').Substring(0, 6);
-                    strRetorno += dados.LitrosAbastecidos.ToString().PadLeft(6, '0').Substring(0, 6);
-                    strRetorno += dados.ValorPorLitro.ToString().Replace(",", "").PadLeft(4, '0').Substring(0, 4);
+                    strRetorno = dados.ValorAbastecido.ToString("F2").Replace(",", "").PadLeft(6, '0').Substring(0, 6);
+                    strRetorno += dados.LitrosAbastecidos.ToString("F" + dados.CasaDecimalLitro).Replace(",", "").PadLeft(6, '0').Substring(0, 6);
+                    strRetorno += dados.ValorPorLitro.ToString("F" + dados.CasaDecimalValorPorLitro).Replace(",", "").PadLeft(4, '0').Substring(0, 4);
                     strRetorno += dados.CasaDecimalValorPorLitro.ToString().PadLeft(2, '0').Substring(0, 2);
                     strRetorno += "0000"; // Placa
                     strRetorno += dados.Bico.Numero.ToString().PadLeft(2, '0').Substring(0, 2);
@@ -230,9 +230,9 @@ namespace Quadatix.Classes
                 {
                     // Same layout as LeStReduzida, except the record is read from the controller's
                     // memory at the given address instead of the next pending reading.
-                    strRetorno = dados.ValorAbastecido.ToString().Replace(",", "").PadLeft(6, '0').Substring(0, 6);
-                    strRetorno += dados.LitrosAbastecidos.ToString().PadLeft(6, '0').Substring(0, 6);
-                    strRetorno += dados.ValorPorLitro.ToString().Replace(",", "").PadLeft(4, '0').Substring(0, 4);
+                    strRetorno = dados.ValorAbastecido.ToString("F2").Replace(",", "").PadLeft(6, '0').Substring(0, 6);
+                    strRetorno += dados.LitrosAbastecidos.ToString("F" + dados.CasaDecimalLitro).Replace(",", "").PadLeft(6, '0').Substring(0, 6);
+                    strRetorno += dados.ValorPorLitro.ToString("F" + dados.CasaDecimalValorPorLitro).Replace(",", "").PadLeft(4, '0').Substring(0, 4);
                     strRetorno += dados.CasaDecimalValorPorLitro.ToString().PadLeft(2, '0').Substring(0, 2);
                     strRetorno += "0000"; // Placa
                     strRetorno += dados.Bico.Numero.ToString().PadLeft(2, '0').Substring(0, 2);
@@ -265,9 +265,9 @@ namespace Quadatix.Classes
                 {
                     // Same layout as LeStReduzida. The ref argument is set only when a record
                     // exists, and is otherwise left as the caller passed it.
-                    strRetorno = abast.ValorAbastecido.ToString().Replace(",", "").PadLeft(6, '0').Substring(0, 6);
-                    strRetorno += abast.LitrosAbastecidos.ToString().PadLeft(6, '0').Substring(0, 6);
-                    strRetorno += abast.ValorPorLitro.ToString().Replace(",", "").PadLeft(4, '0').Substring(0, 4);
+                    strRetorno = abast.ValorAbastecido.ToString("F2").Replace(",", "").PadLeft(6, '0').Substring(0, 6);
+                    strRetorno += abast.LitrosAbastecidos.ToString("F" + abast.CasaDecimalLitro).Replace(",", "").PadLeft(6, '0').Substring(0, 6);
+                    strRetorno += abast.ValorPorLitro.ToString("F" + abast.CasaDecimalValorPorLitro).Replace(",", "").PadLeft(4, '0').Substring(0, 4);
                     strRetorno += abast.CasaDecimalValorPorLitro.ToString().PadLeft(2, '0').Substring(0, 2);
                     strRetorno += "0000"; // Placa
                     strRetorno += abast.Bico.Numero.ToString().PadLeft(2, '0').Substring(0, 2);
@@ -301,9 +301,9 @@ namespace Quadatix.Classes
                 if (dados != null)
                 {
                     // Same layout as LeStReduzida, in a form without the ref argument.
-                    strRetorno = dados.ValorAbastecido.ToString().Replace(",", "").PadLeft(6, '0').Substring(0, 6);
-                    strRetorno += dados.LitrosAbastecidos.ToString().PadLeft(6, '0').Substring(0, 6);
-                    strRetorno += dados.ValorPorLitro.ToString().Replace(",", "").PadLeft(4, '0').Substring(0, 4);
+                    strRetorno = dados.ValorAbastecido.ToString("F2").Replace(",", "").PadLeft(6, '0').Substring(0, 6);
+                    strRetorno += dados.LitrosAbastecidos.ToString("F" + dados.CasaDecimalLitro).Replace(",", "").PadLeft(6, '0').Substring(0, 6);
+                    strRetorno += dados.ValorPorLitro.ToString("F" + dados.CasaDecimalValorPorLitro).Replace(",", "").PadLeft(4, '0').Substring(0, 4);
                     strRetorno += dados.CasaDecimalValorPorLitro.ToString().PadLeft(2, '0').Substring(0, 2);
                     strRetorno += "0000"; // Placa
                     strRetorno += dados.Bico.Numero.ToString().PadLeft(2, '0').Substring(0, 2);
@@ -336,9 +336,9 @@ namespace Quadatix.Classes
                 {
                     // Same layout as LeStReduzida. With no record, Value becomes an empty string
                     // rather than "0".
-                    strRetorno = abast.ValorAbastecido.ToString().Replace(",", "").PadLeft(6, '0').Substring(0, 6);
-                    strRetorno += abast.LitrosAbastecidos.ToString().PadLeft(6, '0').Substring(0, 6);
-                    strRetorno += abast.ValorPorLitro.ToString().Replace(",", "").PadLeft(4, '0').Substring(0, 4);
+                    strRetorno = abast.ValorAbastecido.ToString("F2").Replace(",", "").PadLeft(6, '0').Substring(0, 6);
+                    strRetorno += abast.LitrosAbastecidos.ToString("F" + abast.CasaDecimalLitro).Replace(",", "").PadLeft(6, '0').Substring(0, 6);
+                    strRetorno += abast.ValorPorLitro.ToString("F" + abast.CasaDecimalValorPorLitro).Replace(",", "").PadLeft(4, '0').Substring(0, 4);
                     strRetorno += abast.CasaDecimalValorPorLitro.ToString().PadLeft(2, '0').Substring(0, 2);
                     strRetorno += "0000"; // Placa
                     strRetorno += abast.Bico.Numero.ToString().PadLeft(2, '0').Substring(0, 2);
@@ -667,10 +667,10 @@ namespace Quadatix.Classes
                 if (!validar.ValidaNumero(bico))
                     return Error.ErroCodBico;
 
-                // The double is turned into digits only, because both "," and "." are removed. For
-                // example, 12.5 becomes "125". The number of decimals is not sent, so the
-                // controller must assume it.
-                switch (SetValorAbastecimento(int.Parse(bico), valor.ToString().Replace(",", ".").Replace(".", "")))
+                // The double is printed with two decimals and turned into digits only, because both
+                // "," and "." are removed: the controller reads centavos. For example, 12.5 becomes
+                // "1250".
+                switch (SetValorAbastecimento(int.Parse(bico), valor.ToString("0.00").Replace(",", ".").Replace(".", "")))
                 {
                     case EStatusComando.ComandoProcessadoComSucesso:
                         return Error.None;
@@ -1078,7 +1078,7 @@ namespace Quadatix.Classes
                 status = Error.None;
               }
 
-              switch (SetValorAbastecimento(int.Parse(bico), valor.ToString().Replace(",", ".").Replace(".", "")))
+              switch (SetValorAbastecimento(int.Parse(bico), valor.ToString("0.00").Replace(",", ".").Replace(".", "")))
                     {
                         case EStatusComando.ComandoProcessadoComSucesso:
                             status = Error.None;
