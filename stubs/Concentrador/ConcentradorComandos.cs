@@ -132,7 +132,7 @@ namespace Quadatix.Stubs
 
             // SG: clock (six BCD bytes), number of reading boards (slots in use), number of
             // nozzles, 100 'S'/'N' characters (nozzle 1 first: configured or not) and 100 counts
-            // of fuelings waiting per nozzle.
+            // of fuelings waiting per nozzle, neither confirmed nor erased.
             Comandos["SG"] = q =>
             {
                 var r = new List<byte>(DataEmBCD(Agora));
@@ -141,7 +141,7 @@ namespace Quadatix.Stubs
                 for (int bico = 1; bico <= 100; bico++)
                     r.Add((byte)(Bicos.ContainsKey(bico) ? 'S' : 'N'));
                 for (int bico = 1; bico <= 100; bico++)
-                    r.Add((byte)Math.Min(Abastecimentos.Count(a => a.Bico == bico), 255));
+                    r.Add((byte)Math.Min(Abastecimentos.Count(a => a.Bico == bico && a.Status == '?'), 255));
                 return Quadro("SG", r.ToArray());
             };
         }

@@ -50,9 +50,26 @@ namespace Quadatix.Stubs
 
         #region Log
 
-        // The log the "LG" reading serves, in chunks of at most 200 bytes.
-        public byte[] Log = Encoding.ASCII.GetBytes(string.Concat(Enumerable.Range(1, 12).Select(i =>
-            string.Format("2024-03-{0:00} 06:{1:00}:00 Evento {2:000}: bico {3} liberado, abastecimento gravado\r\n", i, i * 4, i, i % 4 + 1))));
+        // The log the "LG" reading serves, in chunks of at most 200 bytes: one line for each set
+        // command acknowledged with success, starting empty.
+        public byte[] Log = new byte[0];
+        // What each set command did, {0} being its first data byte as a
+        // number (the nozzle, where it has one), {1} as a letter.
+        static readonly Dictionary<string, string> DescricoesDoLog = new Dictionary<string, string>
+        {
+            { "NS", "número de série gravado" }, { "ID", "ID do concentrador gravado" }, { "RS", "relógio acertado" },
+            { "CL", "configuração de leitores iniciada" }, { "FL", "configuração de leitores encerrada" }, { "WT", "cadastro Wi-TAG {1}" },
+            { "CB", "bico {0} configurado" }, { "CK", "bico {0} configurado com leitor" }, { "AC", "configuração dos bicos apagada" },
+            { "T0", "modo de preço por cartão gravado" }, { "PS", "preço do bico {0} alterado" }, { "T3", "preço por nível do bico {0} alterado" },
+            { "DB", "bico {0} desbloqueado" }, { "BB", "bico {0} bloqueado" }, { "PV", "preset por valor no bico {0}" },
+            { "PL", "preset por litros no bico {0}" }, { "LA", "bico {0} liberado" }, { "LI", "bico {0} liberado com ID" },
+            { "CA", "abastecimento confirmado e apagado" }, { "CN", "abastecimento confirmado" }, { "AA", "abastecimentos apagados" },
+            { "CC", "cartão cadastrado" }, { "C1", "cartão cadastrado com nome" }, { "C2", "cartão cadastrado com nome e nível" },
+            { "D1", "cartão apagado" }, { "D2", "cartão apagado" }, { "D3", "cartões apagados" },
+            { "IP", "configuração LAN gravada" }, { "SM", "servidor SMTP gravado" }, { "SU", "usuário SMTP gravado" },
+            { "DE", "destinatário gravado" }, { "CO", "tipo de combustível gravado" }, { "HT", "horário de envio de totais gravado" },
+            { "TK", "tanques e sensores, comando {1}" }, { "IM", "tabela de bicos e tanques gravada" }, { "HF", "Quadatix Frota gravado" }
+        };
         // Where the next chunk starts, -1 while no reading is open.
         int posicaoLog = -1;
         // Size of the chunk served and not yet confirmed.

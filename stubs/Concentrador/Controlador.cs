@@ -4,6 +4,7 @@
 // file of this partial class.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Quadatix.Stubs
 {
@@ -63,7 +64,17 @@ namespace Quadatix.Stubs
             string letras = new string(new[] { (char)quadro[3], (char)quadro[4] });
             lock (this)
             {
-                return Comandos.TryGetValue(letras, out comando) ? comando(quadro) : null;
+                byte[] resposta = Comandos.TryGetValue(letras, out comando) ? comando(quadro) : null;
+                // A set command acknowledged with success changed the state: one line in the log,
+                // with the time from the controller's own clock.
+                string descricao;
+                if (resposta != null && resposta[3] == 'S' && resposta[4] == 'C' && resposta[8] == 's' && DescricoesDoLog.TryGetValue(letras, out descricao))
+                {
+                    byte primeiro = quadro[5] > 0 ? quadro[6] : (byte)0;
+                    string linha = string.Format("{0:yyyy-MM-dd HH:mm:ss} {1}: {2}\r\n", Agora, letras, string.Format(descricao, primeiro, (char)primeiro));
+                    Log = Log.Concat(System.Text.Encoding.UTF8.GetBytes(linha)).ToArray();
+                }
+                return resposta;
             }
         }
 

@@ -73,6 +73,7 @@ namespace Quadatix.Tests
             f.Controlador.Bicos[3] = new BicoSimulado { Numero = 3, Slot = 1 };
             f.Controlador.Abastecimentos.Add(new AbastecimentoSimulado { Endereco = 1, Bico = 3 });
             f.Controlador.Abastecimentos.Add(new AbastecimentoSimulado { Endereco = 2, Bico = 3 });
+            f.Controlador.Abastecimentos.Add(new AbastecimentoSimulado { Endereco = 3, Bico = 3, Status = '<' });
 
             var status = f.NovaComunicacao().GetStatusFast();
 

@@ -202,6 +202,31 @@ namespace Quadatix.Tests
         }
 
         [Fact]
+        public void GraveLogDoQuadatix_NomeiaOsComandosQueMudaramOEstado()
+        {
+            f.Controlador.Bicos[1] = new Quadatix.Stubs.BicoSimulado { Numero = 1 };
+            f.Controlador.Bicos[1].Precos[0] = 2599;
+            f.Controlador.Bicos[2] = new Quadatix.Stubs.BicoSimulado { Numero = 2 };
+            var c = f.NovaComunicacao();
+            c.SetValorAbastecimento(1, "1000");
+            c.BloquearBico(2);
+            string caminho = Path.GetTempFileName();
+            try
+            {
+                // Reads change nothing and are not in the log.
+                Assert.Equal(EStatusComando.ComandoProcessadoComSucesso, c.GraveLogDoQuadatix(caminho));
+                string[] linhas = File.ReadAllLines(caminho);
+                Assert.Equal(2, linhas.Length);
+                Assert.EndsWith(" PV: preset por valor no bico 1", linhas[0]);
+                Assert.EndsWith(" BB: bico 2 bloqueado", linhas[1]);
+            }
+            finally
+            {
+                File.Delete(caminho);
+            }
+        }
+
+        [Fact]
         public void ArquivoDeTabela_Gravado_TamanhoDiferenteRecusado()
         {
             var c = f.NovaComunicacao();
