@@ -28,7 +28,7 @@ namespace Quadatix.Stubs
             Comandos["AN"] = q =>
             {
                 AbastecimentoSimulado a = PrimeiroAbastecimentoNaoApagado();
-                return a == null ? Quadro("AN", (byte)'Z') : Quadro("AN", InteiroDoAbastecimento(a.Endereco, 4));
+                return a == null ? Quadro("AN", (byte)'Z') : Quadro("AN", InteiroBigEndian(a.Endereco, 4));
             };
             Comandos["CA"] = q => ConfirmeAbastecimento("CA", Dados(q), '<');
             Comandos["CN"] = q => ConfirmeAbastecimento("CN", Dados(q), '=');
@@ -72,52 +72,39 @@ namespace Quadatix.Stubs
 
             BicoSimulado bico;
             var dados = new List<byte> { (byte)a.Status };
-            dados.AddRange(InteiroDoAbastecimento(a.Endereco, 4));
+            dados.AddRange(InteiroBigEndian(a.Endereco, 4));
             dados.Add((byte)a.Bico);
             dados.Add((byte)(Bicos.TryGetValue(a.Bico, out bico) ? bico.Canal : 0));
             dados.AddRange(new[] { a.Data.Year % 100, a.Data.Month, a.Data.Day, a.Data.Hour, a.Data.Minute, a.Data.Second }.Select(ParaBCD));
-            dados.AddRange(BCDDoAbastecimento(a.Valor, 4));
-            dados.AddRange(BCDDoAbastecimento(a.Litros, 4));
-            dados.AddRange(BCDDoAbastecimento(a.PrecoUnitario, 4));
+            dados.AddRange(DigitosBCD(a.Valor, 4));
+            dados.AddRange(DigitosBCD(a.Litros, 4));
+            dados.AddRange(DigitosBCD(a.PrecoUnitario, 4));
             dados.Add((byte)a.CasasPU);
-            dados.AddRange(BCDDoAbastecimento(a.EncerranteFinal, 5));
+            dados.AddRange(DigitosBCD(a.EncerranteFinal, 5));
             foreach (string cartao in new[] { a.CartaoFuncionario, a.CartaoCliente, a.CartaoVeiculo, a.CartaoMotorista })
-            {
-                string codigo = (cartao ?? "").PadLeft(8, '0');
-                for (int i = 0; i < 8; i += 2)
-                    dados.Add(System.Convert.ToByte(codigo.Substring(i, 2), 16));
-            }
-            dados.AddRange(InteiroDoAbastecimento(a.Tempo, 2));
+                dados.AddRange(BytesDoCodigo((cartao ?? "").PadLeft(8, '0')));
+            dados.AddRange(InteiroBigEndian(a.Tempo, 2));
 
             if (comEncerrantes)
             {
-                dados.AddRange(BCDDoAbastecimento(a.EncerranteInicial, 5));
-                dados.AddRange(BCDDoAbastecimento(a.EncerranteValor, 5));
+                dados.AddRange(DigitosBCD(a.EncerranteInicial, 5));
+                dados.AddRange(DigitosBCD(a.EncerranteValor, 5));
             }
 
             if (comID)
             {
                 int id;
                 IDsAbastecimentos.TryGetValue(a.Endereco, out id);
-                dados.AddRange(InteiroDoAbastecimento(id, 2));
+                dados.AddRange(InteiroBigEndian(id, 2));
             }
 
             return Quadro(letras, dados.ToArray());
         }
 
         /// <summary>
-        /// A whole number as BCD, two digits a byte, high digits first: 1234 in 4 bytes is
-        /// 00 00 12 34.
+        /// A whole number as big-endian bytes, high byte first: 258 in 2 bytes is 01 02.
         /// </summary>
-        private static byte[] BCDDoAbastecimento(long valor, int bytes)
-        {
-            var bcd = new byte[bytes];
-            for (int i = bytes - 1; i >= 0; i--, valor /= 100)
-                bcd[i] = ParaBCD((int)(valor % 100));
-            return bcd;
-        }
-
-        private static byte[] InteiroDoAbastecimento(long valor, int bytes)
+        private static byte[] InteiroBigEndian(long valor, int bytes)
         {
             var inteiro = new byte[bytes];
             for (int i = bytes - 1; i >= 0; i--, valor >>= 8)

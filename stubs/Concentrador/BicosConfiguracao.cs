@@ -94,12 +94,11 @@ namespace Quadatix.Stubs
             string cartao = b.Cartao.PadLeft(8, '0');
 
             var dados = new List<byte> { (byte)numero, (byte)b.Status, (byte)(b.ComLeitor ? '2' : '0') };
-            dados.AddRange(OitoDigitosBCD((long)Math.Round(b.ValorNaBomba * 100)));
-            dados.AddRange(OitoDigitosBCD((long)Math.Round(b.LitrosNaBomba * 1000)));
-            dados.AddRange(OitoDigitosBCD(preco));
+            dados.AddRange(DigitosBCD((long)Math.Round(b.ValorNaBomba * 100), 4));
+            dados.AddRange(DigitosBCD((long)Math.Round(b.LitrosNaBomba * 1000), 4));
+            dados.AddRange(DigitosBCD(preco, 4));
             dados.Add((byte)b.VirgulaPU);
-            for (int i = 0; i < 8; i += 2)
-                dados.Add(Convert.ToByte(cartao.Substring(i, 2), 16));
+            dados.AddRange(BytesDoCodigo(cartao));
             dados.Add((byte)(b.Cartao.Length > 0 ? TipoCartaoNoLeitor : 0));
             return Quadro("SB", dados.ToArray());
         }
@@ -112,14 +111,6 @@ namespace Quadatix.Stubs
             if (numero < 1 || numero > 99) return 'p';
             BicoSimulado b;
             return Bicos.TryGetValue(numero, out b) ? b.Status : 'f';
-        }
-
-        /// <summary>
-        /// Eight decimal digits as four BCD bytes: 12345 gives 00 01 23 45.
-        /// </summary>
-        static IEnumerable<byte> OitoDigitosBCD(long valor)
-        {
-            return new[] { 1000000L, 10000L, 100L, 1L }.Select(p => ParaBCD((int)(valor / p % 100)));
         }
     }
 }

@@ -97,12 +97,17 @@ namespace Quadatix.Stubs
             return string.Concat(d.Skip(inicio).Take(4).Select(b => b.ToString("X2")));
         }
 
+        /// <summary>The four bytes of a code of eight hex digits: "0012AB34" gives 00 12 AB 34.</summary>
+        static byte[] BytesDoCodigo(string codigo)
+        {
+            return Enumerable.Range(0, 4).Select(i => System.Convert.ToByte(codigo.Substring(2 * i, 2), 16)).ToArray();
+        }
+
         /// <summary>The first tamanho bytes of code (4), name (10) and level (1); zeros for no card.</summary>
         static IEnumerable<byte> Registro(CartaoSimulado c, int tamanho)
         {
             if (c == null) return new byte[tamanho];
-            var bytes = Enumerable.Range(0, 4).Select(i => System.Convert.ToByte(c.Codigo.Substring(2 * i, 2), 16))
-                .Concat(c.Nome).Concat(new[] { c.Nivel });
+            var bytes = BytesDoCodigo(c.Codigo).Concat(c.Nome).Concat(new[] { c.Nivel });
             return bytes.Take(tamanho);
         }
 

@@ -35,14 +35,6 @@ namespace Quadatix.Stubs
 
         partial void RegistrarTanques()
         {
-            // Big-endian n-byte integer.
-            byte[] BE(long valor, int tamanho)
-            {
-                var b = new byte[tamanho];
-                for (int i = 0; i < tamanho; i++)
-                    b[i] = (byte)(valor >> (8 * (tamanho - 1 - i)));
-                return b;
-            }
             // Day, month, two-digit year, hour, minute, second in BCD, as GetDescarga reads them.
             byte[] DataBCD(DateTime d)
             {
@@ -70,10 +62,10 @@ namespace Quadatix.Stubs
                             if (t.Modo == 'V' || t.Modo == 'T' || t.Modo == 'I')
                                 return Quadro("TK", (byte)'L', (byte)t.Modo);
                             var dados = new List<byte> { (byte)'L', d[1] };
-                            dados.AddRange(BE(t.Litros, 4));
-                            dados.AddRange(BE(t.CombustivelMm, 2));
-                            dados.AddRange(BE(t.AguaMm, 2));
-                            dados.AddRange(BE(t.Temperatura, 2));
+                            dados.AddRange(InteiroBigEndian(t.Litros, 4));
+                            dados.AddRange(InteiroBigEndian(t.CombustivelMm, 2));
+                            dados.AddRange(InteiroBigEndian(t.AguaMm, 2));
+                            dados.AddRange(InteiroBigEndian(t.Temperatura, 2));
                             return Quadro("TK", dados.ToArray());
                         }
                     case 'X':
@@ -86,13 +78,13 @@ namespace Quadatix.Stubs
                             var dados = new List<byte> { (byte)'X', (byte)ds.Tanque };
                             dados.AddRange(DataBCD(ds.Inicio));
                             dados.AddRange(DataBCD(ds.Fim));
-                            dados.AddRange(BE(ds.Volume, 4));
-                            dados.AddRange(BE(ds.VolumeInicial, 4));
-                            dados.AddRange(BE(ds.VolumeFinal, 4));
-                            dados.AddRange(BE(ds.TemperaturaInicial, 2));
-                            dados.AddRange(BE(ds.TemperaturaFinal, 2));
-                            dados.AddRange(BE(ds.VolumeEscoado, 4));
-                            dados.AddRange(BE(ds.DuracaoSegundos, 4));
+                            dados.AddRange(InteiroBigEndian(ds.Volume, 4));
+                            dados.AddRange(InteiroBigEndian(ds.VolumeInicial, 4));
+                            dados.AddRange(InteiroBigEndian(ds.VolumeFinal, 4));
+                            dados.AddRange(InteiroBigEndian(ds.TemperaturaInicial, 2));
+                            dados.AddRange(InteiroBigEndian(ds.TemperaturaFinal, 2));
+                            dados.AddRange(InteiroBigEndian(ds.VolumeEscoado, 4));
+                            dados.AddRange(InteiroBigEndian(ds.DuracaoSegundos, 4));
                             return Quadro("TK", dados.ToArray());
                         }
                     case 'x':
@@ -110,7 +102,7 @@ namespace Quadatix.Stubs
                             if (!Sensores.TryGetValue(d[1], out s))
                                 return Quadro("TK", (byte)'b', d[1], (byte)'N');
                             var dados = new List<byte> { (byte)'b', d[1], (byte)s.Canal };
-                            dados.AddRange(BE(s.NumeroSerie, 2));
+                            dados.AddRange(InteiroBigEndian(s.NumeroSerie, 2));
                             dados.AddRange(Enumerable.Range(0, 12).Select(i => i < s.Nome.Length ? (byte)s.Nome[i] : (byte)0));
                             return Quadro("TK", dados.ToArray());
                         }

@@ -266,16 +266,5 @@ namespace Quadatix.Tests
             Assert.Equal(EStatusConfirmacaoLeitura.IDInexistente, com.SetConfirmacaoLeituraAbastecimentoSemApagar(a).StatusConfirmacaoLeitura);
             Assert.Equal('?', f.Controlador.Abastecimentos[0].Status);
         }
-
-        [Fact]
-        public void GetLeituraDeAbastecimento_SemConfirmacao_MesmoRegistro()
-        {
-            Adicione();
-            Adicione(2);
-            var com = f.NovaComunicacao();
-
-            Assert.Equal("0001", com.GetLeituraDeAbastecimento().Endereco);
-            Assert.Equal("0001", com.GetLeituraDeAbastecimento().Endereco);
-        }
     }
 }

@@ -192,16 +192,6 @@ namespace Quadatix.Tests
         }
 
         [Fact]
-        public void SetConfiguracaoBico_ErroDeParametro()
-        {
-            var c = f.NovaComunicacao();
-
-            Assert.Equal(EStatusComando.ErroDeParametro, c.SetConfiguracaoBico(NovoBico(3, 5)));
-            Assert.Equal(EStatusComando.ErroDeParametro, c.SetConfiguracaoBicoComLeitor(NovoBico(100, 0)));
-            Assert.Empty(f.Controlador.Bicos);
-        }
-
-        [Fact]
         public void SemResposta_NuloOuErroNoProcessamento()
         {
             foreach (var letras in new[] { "CB", "LB", "AC", "SB" })

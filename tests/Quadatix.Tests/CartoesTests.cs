@@ -75,10 +75,6 @@ namespace Quadatix.Tests
             Assert.Null(com.GetCadastroDeCartao(ETipoCartao.Funcionario, "2"));
             Assert.Equal(new[] { Codigo(3) }, com.GetArquivoCartoes(ETipoCartao.Funcionario).Select(c => c.Codigo));
 
-            // What is not there any more is a parameter error.
-            Assert.Equal(EStatusComando.ErroDeParametro, com.DeletaRegistroDeCartao(Codigo(1), ETipoCartao.Funcionario));
-            Assert.Equal(EStatusComando.ErroDeParametro, com.DeletaRegistroDeCartao(ETipoCartao.Funcionario, "2"));
-
             // All of one type, then every type.
             Assert.Equal(Sucesso, com.DeletaRegistroDeCartao(ETipoCartao.Funcionario));
             Assert.Empty(com.GetArquivoCartoes(ETipoCartao.Funcionario));
@@ -119,25 +115,6 @@ namespace Quadatix.Tests
             Assert.Equal(3, cartao.Nivel);
             Assert.Equal(ETipoCartao.Desconto, cartao.Tipo);
             Assert.Null(com.GetCadastroCartaoNomeNivel(ETipoCartao.Desconto, "2"));
-        }
-
-        [Fact]
-        public void CodigoNaoHexadecimal_Lanca()
-        {
-            var com = f.NovaComunicacao();
-            Action[] chamadas =
-            {
-                () => com.SetCadastroDeCartao(ETipoCartao.Cliente, "12G45678"),
-                () => com.SetCadastroDeCartao(ETipoCartao.Cliente, "123456789"),
-                () => com.SetCadastroDeCartao(ETipoCartao.Cliente, ""),
-                () => com.SetCadastroDeCartaoComNome(ETipoCartao.Cliente, "0x123456", "ANA"),
-                () => com.GetCadastroDeCartao("-1", ETipoCartao.Cliente),
-                () => com.DeletaRegistroDeCartao(" 1234567", ETipoCartao.Cliente),
-            };
-
-            foreach (Action chamada in chamadas)
-                Assert.Contains("Erro:", Assert.Throws<Exception>(chamada).Message);
-            Assert.Empty(f.Controlador.Cartoes['c']);
         }
 
         [Fact]

@@ -7,7 +7,7 @@ using Xunit;
 namespace Quadatix.Tests
 {
     /// <summary>
-    /// L23: ComunicacaoDelphi created on its own, as a Delphi or COM client creates it.
+    /// ComunicacaoDelphi created on its own, as a Delphi or COM client creates it.
     /// </summary>
     [Collection("Concentrador")]
     public class ComunicacaoDelphiTests

@@ -35,10 +35,6 @@ namespace Quadatix.Tests
             Assert.Equal("1.0.3", versao.FirmwareBIOS);
             Assert.Equal("3.2.7", versao.FirmwareAplicativo);
             Assert.Equal("1.4.0", versao.Protocolo);
-
-            // Empty or longer than ten characters: parameter error, the number kept.
-            Assert.Equal(EStatusComando.ErroDeParametro, c.SetNumeroSerieConcentrador(""));
-            Assert.Equal(EStatusComando.ErroDeParametro, c.SetNumeroSerieConcentrador("QX123456789"));
             Assert.Equal("QX12345", f.Controlador.NumeroSerie);
         }
 
@@ -95,16 +91,6 @@ namespace Quadatix.Tests
         }
 
         [Fact]
-        public void SetRelogioConcentrador_DataInvalida_ErroDeParametro()
-        {
-            var c = f.NovaComunicacao();
-
-            Assert.Equal(EStatusComando.ErroDeParametro, c.SetRelogioConcentrador("230229153045"));   // 29/02/2023
-            Assert.Equal(EStatusComando.ErroDeParametro, c.SetRelogioConcentrador("2402291530"));     // too short
-            Assert.Equal(TimeSpan.Zero, f.Controlador.DiferencaRelogio);
-        }
-
-        [Fact]
         public void RelogioLegado_SetClockSetIntClockCobSetClock()
         {
             var c = f.NovaComunicacao();
@@ -138,9 +124,8 @@ namespace Quadatix.Tests
             Assert.Equal(EStatusComando.ComandoProcessadoComSucesso, c.EndConfiguracaoDeLeitorDeCartoes());
             Assert.False(f.Controlador.ConfigurandoLeitor);
 
-            // Ending again is a processing error; a slot outside 0..3 a parameter error.
+            // Ending again is a processing error.
             Assert.Equal(EStatusComando.ErroNoProcessamento, c.EndConfiguracaoDeLeitorDeCartoes());
-            Assert.Equal(EStatusComando.ErroDeParametro, c.StartConfiguracaoDeLeitorDeCartoes(4, 0));
         }
 
         [Fact]

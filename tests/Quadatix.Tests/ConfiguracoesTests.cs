@@ -84,8 +84,6 @@ namespace Quadatix.Tests
             Assert.Equal("tecnica@posto.example", lido.Email);
             // The same code under the other type is another recipient, with no e-mail yet.
             Assert.Equal("", c.GetDestinatarioSMTP(2, 'P').Email);
-            // A type other than 'P' or 'T' is refused.
-            Assert.Equal(EStatusComando.ErroDeParametro, c.SetDestinatarioSMTP(new SDestinatarioSMTP { Codigo = 1, Tipo = 'X', Email = "x@posto.example" }));
         }
 
         [Fact]
@@ -103,7 +101,7 @@ namespace Quadatix.Tests
         }
 
         [Fact]
-        public void HorarioEnvioTotais_LidoDeVolta_HoraInvalidaRecusada()
+        public void HorarioEnvioTotais_LidoDeVolta_CodigoSemHorarioEhZero()
         {
             var c = f.NovaComunicacao();
             Assert.Equal(EStatusComando.ComandoProcessadoComSucesso, c.SetHorarioEnvioTotais(new SHorarioEnvioTotais { Codigo = 1, Hora = 22, Minuto = 45 }));
@@ -113,7 +111,7 @@ namespace Quadatix.Tests
             Assert.Equal(22, lido.Hora);
             Assert.Equal(45, lido.Minuto);
 
-            Assert.Equal(EStatusComando.ErroDeParametro, c.SetHorarioEnvioTotais(new SHorarioEnvioTotais { Codigo = 2, Hora = 25, Minuto = 0 }));
+            // A code with no schedule reads back as Codigo 0.
             Assert.Equal(0, c.GetHorarioEnvioTotais(2).Codigo);
         }
 

@@ -7,7 +7,7 @@ using Xunit;
 namespace Quadatix.Tests
 {
     /// <summary>
-    /// L24: the data objects, through their own code.
+    /// The data objects, through their own code.
     /// </summary>
     public class DadosTests
     {

@@ -12,7 +12,7 @@ using Xunit;
 namespace Quadatix.Tests
 {
     /// <summary>
-    /// L1, P1 to P4: the link settings, the three links to the stand-in and the communication test.
+    /// The link settings, the three links to the stand-in and the communication test.
     /// </summary>
     [Collection("Concentrador")]
     public class LigacaoTests

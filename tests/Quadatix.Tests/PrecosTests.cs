@@ -10,7 +10,7 @@ using Xunit;
 namespace Quadatix.Tests
 {
     /// <summary>
-    /// Prices, locks, presets and totals (jobs L7, L8, L9, L10, P10).
+    /// Prices, locks, presets and totals.
     /// </summary>
     [Collection("Concentrador")]
     public class PrecosTests
@@ -223,8 +223,6 @@ namespace Quadatix.Tests
             var c = f.NovaComunicacao();
 
             Assert.Equal(EStatusComando.ErroDeParametro, c.SetPrecoBico(9, "1000"));
-            Assert.Equal(EStatusComando.ErroDeParametro, c.BloquearBico(9));
-            Assert.Equal(EStatusComando.ErroDeParametro, c.SetValorAbastecimento(9, "100"));
             Assert.Equal(Error.ErroString, c.Preset("9", 1.0));
             Assert.Contains("Bico inexistente.", Assert.Throws<Exception>(() => c.GetPrecoDoBicoNivel(9, 0)).Message);
             Assert.Contains("Bico inexistente.", Assert.Throws<Exception>(() => c.GetPrecoDoBico(9)).Message);

@@ -20,7 +20,7 @@ namespace Quadatix.Tests
             f.Reiniciar();
         }
 
-        #region Tanques e medidores (L19)
+        #region Tanques e medidores
 
         [Fact]
         public void GetStatusTank_ValoresDoTanque()
@@ -137,7 +137,7 @@ namespace Quadatix.Tests
 
         #endregion
 
-        #region Sensores de ambiente (L20)
+        #region Sensores de ambiente
 
         [Fact]
         public void SetEnvironmentSensorConfig_LidoDeVolta_ResetApaga()
@@ -161,7 +161,7 @@ namespace Quadatix.Tests
 
         #endregion
 
-        #region Quadatix Frota (L21)
+        #region Quadatix Frota
 
         [Fact]
         public void SetQuadatixFrota2_LidoDeVolta()

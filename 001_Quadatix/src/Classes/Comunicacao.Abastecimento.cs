@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using System.Linq;
 using Quadatix.Enumeracoes;
 using Quadatix.Estruturas_de_Dados;
 
@@ -48,8 +47,8 @@ namespace Quadatix.Classes
                     if (BytesRecebidos[5] == 1 && RetornoComunicacao[6] == 'Z')
                         return null;
 
-                    // A reply of another length or status is not a record and is asked again.
-                    if (BytesRecebidos[5] == tamanho && Enum.IsDefined(typeof(EStatusAbastecimento), (int)RetornoComunicacao[6]))
+                    // A reply of another length is not a record and is asked again.
+                    if (BytesRecebidos[5] == tamanho)
                         return GetAbastecimentoDoRetorno(comEncerrantes, comID);
                 }
             }
@@ -60,8 +59,8 @@ namespace Quadatix.Classes
         {
             Abastecimento abastecimento = new Abastecimento();
             abastecimento.Status = (EStatusAbastecimento)RetornoComunicacao[6];
-            abastecimento.EnderecoBytes = BytesRecebidos.Skip(7).Take(4).ToArray();
-            abastecimento.Endereco = GetInteiroDoAbastecimento(7, 4).ToString("0000");
+            abastecimento.EnderecoBytes = BytesRecebidos.GetRange(7, 4).ToArray();
+            abastecimento.Endereco = GetInteiroDoRetorno(7, 4).ToString("0000");
             abastecimento.Concentrador.ID = BytesRecebidos[2];
             abastecimento.Bico.Numero = BytesRecebidos[11];
             abastecimento.Bico.Canal = BytesRecebidos[12];
@@ -83,7 +82,7 @@ namespace Quadatix.Classes
             abastecimento.CartaoCliente = GetCartaoDoAbastecimento(41, ETipoCartao.Cliente);
             abastecimento.CartaoVeiculo = GetCartaoDoAbastecimento(45, ETipoCartao.Veiculo);
             abastecimento.CartaoMotorista = GetCartaoDoAbastecimento(49, ETipoCartao.Motorista);
-            abastecimento.TempoDeAbastecimento = (int)GetInteiroDoAbastecimento(53, 2);
+            abastecimento.TempoDeAbastecimento = (int)GetInteiroDoRetorno(53, 2);
 
             if (comEncerrantes)
             {
@@ -92,17 +91,9 @@ namespace Quadatix.Classes
             }
 
             if (comID)
-                abastecimento.ID = GetInteiroDoAbastecimento(55, 2).ToString();
+                abastecimento.ID = GetInteiroDoRetorno(55, 2).ToString();
 
             return abastecimento;
-        }
-
-        private long GetInteiroDoAbastecimento(int inicio, int quantidade)
-        {
-            long valor = 0;
-            for (int i = inicio; i < inicio + quantidade; i++)
-                valor = (valor << 8) | BytesRecebidos[i];
-            return valor;
         }
 
         /// <summary>
@@ -111,42 +102,33 @@ namespace Quadatix.Classes
         /// </summary>
         private Cartao GetCartaoDoAbastecimento(int inicio, ETipoCartao tipo)
         {
-            string codigo = string.Concat(BytesRecebidos.Skip(inicio).Take(4).Select(b => b.ToString("X2")));
+            string codigo = GetCodigoDoCartao(RetornoComunicacao.Substring(inicio, 4));
             if (codigo.Equals("00000000")) return new Cartao();
 
             return new Cartao(tipo, codigo) { Endereco = codigo };
         }
 
         /// <summary>
-        /// Sends a confirmation of the record's address and returns the acknowledgement status,
-        /// or null when no valid acknowledgement came in three attempts.
+        /// Sends a confirmation of the record's address and returns the status of its
+        /// acknowledgement.
         /// </summary>
-        private char? SetConfirmacaoDoAbastecimento(string comando, Abastecimento abastecimento)
+        private EStatusComando SetConfirmacaoDoAbastecimento(string comando, Abastecimento abastecimento)
         {
             SetInicioDoFrame(comando, 4);
             abastecimento.EnderecoBytes.CopyTo(ByteArray, 6);
             SetFimDoFrame();
 
-            for (int i = 1; i <= 3; i++)
-            {
-                if (bstop) break;
-                //Enviar comando
-                if (ComunicacaoConcentrador("SC", 2, true, true) && VerifiqueSeRetornoEhValido("SC") && RetornoComunicacao.Substring(6, 2).Equals(comando))
-                    return RetornoComunicacao[8];
-            }
-            return null;
+            return AguardeConfirmacaoDoConcentrador(comando);
         }
 
-        private EStatusConfirmacaoLeitura GetStatusConfirmacaoLeitura(char? status)
+        private EStatusConfirmacaoLeitura GetStatusConfirmacaoLeitura(EStatusComando status)
         {
             switch (status)
             {
-                case 's':
+                case EStatusComando.ComandoProcessadoComSucesso:
                     return EStatusConfirmacaoLeitura.Incrementado;
-                case 'p':
+                case EStatusComando.ErroDeParametro:
                     return EStatusConfirmacaoLeitura.IDInexistente;
-                case 'P':
-                    return EStatusConfirmacaoLeitura.Pendente;
                 default:
                     // 'r', any other character and no acknowledgement.
                     return EStatusConfirmacaoLeitura.NaoIncrementado;
@@ -189,23 +171,6 @@ namespace Quadatix.Classes
             dados.integridade = true;
             dados.checksum = true;
             return dados;
-        }
-
-        /// <summary>
-        /// Abast2 and Abast3 hold the fields of abast as text under the same names, so each is
-        /// filled field by field from GetAbastDoAbastecimento. Abast3.id, which abast lacks, is
-        /// the record's ID.
-        /// </summary>
-        private T GetAbastEmTexto<T>(Abastecimento abastecimento) where T : struct
-        {
-            abast dados = GetAbastDoAbastecimento(abastecimento);
-            object texto = new T();
-            foreach (var campo in typeof(T).GetFields())
-            {
-                var origem = typeof(abast).GetField(campo.Name);
-                campo.SetValue(texto, origem != null ? Convert.ToString(origem.GetValue(dados)) : (abastecimento == null ? string.Empty : abastecimento.ID));
-            }
-            return (T)texto;
         }
 
         #endregion
@@ -348,13 +313,7 @@ namespace Quadatix.Classes
                 SetInicioDoFrame(comando, 0);
                 SetFimDoFrame();
 
-                //Enviar comando
-                if (ComunicacaoConcentrador("SC", 2, true, true))
-                {
-                    if (VerifiqueSeRetornoEhValido("SC") && RetornoComunicacao.Substring(6, 2).Equals(comando))
-                        return GetStatusProcessamento(RetornoComunicacao[8].ToString()) == EStatusComando.ComandoProcessadoComSucesso;
-                }
-                return false;
+                return AguardeConfirmacaoDoConcentrador(comando) == EStatusComando.ComandoProcessadoComSucesso;
             }
             catch (Exception ex)
             {
@@ -388,7 +347,7 @@ namespace Quadatix.Classes
                     {
                         // Four address bytes, or a single 'Z' when there is none.
                         if (BytesRecebidos[5] == 4)
-                            return GetInteiroDoAbastecimento(6, 4).ToString("0000");
+                            return GetInteiroDoRetorno(6, 4).ToString("0000");
                         if (BytesRecebidos[5] == 1 && RetornoComunicacao[6] == 'Z')
                             return string.Empty;
                     }
@@ -463,7 +422,21 @@ namespace Quadatix.Classes
         /// </summary>
         public void CobLeStructSt(ref Abast2 dados)
         {
-            dados = GetAbastEmTexto<Abast2>(LeiaEConfirmeAbastecimento(false));
+            abast registro = GetAbastDoAbastecimento(LeiaEConfirmeAbastecimento(false));
+            dados = new Abast2();
+            dados.value = registro.value.ToString();
+            dados.total_dinheiro = registro.total_dinheiro.ToString();
+            dados.total_litros = registro.total_litros.ToString();
+            dados.PU = registro.PU.ToString();
+            dados.tempo = registro.tempo;
+            dados.canal = registro.canal;
+            dados.data = registro.data;
+            dados.hora = registro.hora;
+            dados.st_full = registro.st_full;
+            dados.registro = registro.registro.ToString();
+            dados.encerrante = registro.encerrante.ToString();
+            dados.integridade = registro.integridade.ToString();
+            dados.checksum = registro.checksum.ToString();
         }
 
         /// <summary>
@@ -471,7 +444,23 @@ namespace Quadatix.Classes
         /// </summary>
         public void CobLeStructIDSt(ref Abast3 dados)
         {
-            dados = GetAbastEmTexto<Abast3>(LeiaEConfirmeAbastecimento(true));
+            Abastecimento abastecimento = LeiaEConfirmeAbastecimento(true);
+            abast registro = GetAbastDoAbastecimento(abastecimento);
+            dados = new Abast3();
+            dados.value = registro.value.ToString();
+            dados.total_dinheiro = registro.total_dinheiro.ToString();
+            dados.total_litros = registro.total_litros.ToString();
+            dados.PU = registro.PU.ToString();
+            dados.tempo = registro.tempo;
+            dados.canal = registro.canal;
+            dados.data = registro.data;
+            dados.hora = registro.hora;
+            dados.st_full = registro.st_full;
+            dados.registro = registro.registro.ToString();
+            dados.encerrante = registro.encerrante.ToString();
+            dados.id = abastecimento == null ? null : abastecimento.ID;
+            dados.integridade = registro.integridade.ToString();
+            dados.checksum = registro.checksum.ToString();
         }
 
         #endregion

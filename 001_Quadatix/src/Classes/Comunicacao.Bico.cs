@@ -164,7 +164,7 @@ namespace Quadatix.Classes
 
                             // Bytes 22 to 25 are the card code as hex pairs and byte 26 its
                             // type. All zero means no card at the reader.
-                            string codigo = string.Format("{0:X2}{1:X2}{2:X2}{3:X2}", BytesRecebidos[22], BytesRecebidos[23], BytesRecebidos[24], BytesRecebidos[25]);
+                            string codigo = GetCodigoDoCartao(RetornoComunicacao.Substring(22, 4));
                             if (!codigo.Equals("00000000"))
                                 bico.Cartao = new Cartao((ETipoCartao)BytesRecebidos[26], codigo);
 
@@ -236,13 +236,8 @@ namespace Quadatix.Classes
             ByteArray[12] = Convert.ToByte(bico.EnderecoLogico);
             ByteArray[13] = Convert.ToByte(bico.PosicaoFisica);
             ByteArray[14] = Convert.ToByte(bico.PosicaoLogica);
-            // Template from byte 15; the bytes past its end stay zero. A character above 255
-            // makes Convert.ToByte throw.
-            string template = bico.Template ?? string.Empty;
-            for (int i = 0; i < Math.Min(template.Length, TamanhoTemplateBico); i++)
-            {
-                ByteArray[15 + i] = Convert.ToByte(template[i]);
-            }
+            // Template from byte 15; the bytes past its end stay zero.
+            GetBytesDoTexto(bico.Template, TamanhoTemplateBico).CopyTo(ByteArray, 15);
 
             if (comLeitor)
             {
@@ -261,13 +256,9 @@ namespace Quadatix.Classes
         /// </summary>
         private Bico LeiaConfiguracaoBico(string comando, int numeroBico, bool comLeitor)
         {
-            SetInicioDoFrame(comando, 1);
-            ByteArray[6] = Convert.ToByte(numeroBico);
-            SetFimDoFrame();
-
-            if (ComunicacaoConcentrador(comando, 2, true, true) && VerifiqueSeRetornoEhValido(comando))
+            if (EnvieConsulta(comando, new byte[] { Convert.ToByte(numeroBico) }, 9 + TamanhoTemplateBico + (comLeitor ? 2 : 0)))
             {
-                if (BytesRecebidos[5] != 9 + TamanhoTemplateBico + (comLeitor ? 2 : 0) || BytesRecebidos[6] != numeroBico)
+                if (BytesRecebidos[6] != numeroBico)
                     return null;
 
                 Bico bico = new Bico

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Quadatix.Classes
 {
@@ -9,43 +8,18 @@ namespace Quadatix.Classes
         #region Métodos Privados - Cartões
 
         /// <summary>
-        /// Writes a card code as four bytes from index inicio of ByteArray. The code is one to
-        /// eight hex digits, padded on the left, so "1A2B" goes out as 00 00 1A 2B. Anything
-        /// else throws before a byte is sent.
+        /// A card code as four bytes. The code is hex digits, padded on the left, so "1A2B" goes
+        /// out as 00 00 1A 2B.
         /// </summary>
-        private void SetCodigoDoCartao(string codigo, int inicio)
+        private byte[] GetBytesDoCodigoDoCartao(string codigo)
         {
-            if (string.IsNullOrEmpty(codigo) || codigo.Length > 8 || !codigo.All(Uri.IsHexDigit))
-                throw new Exception(string.Format("Código de cartão inválido: \"{0}\". Use de 1 a 8 dígitos hexadecimais.", codigo));
-
+            byte[] bytes = new byte[4];
             codigo = codigo.PadLeft(8, '0');
             for (int i = 0; i < 4; i++)
             {
-                ByteArray[inicio + i] = Convert.ToByte(codigo.Substring(2 * i, 2), 16);
+                bytes[i] = Convert.ToByte(codigo.Substring(2 * i, 2), 16);
             }
-        }
-
-        /// <summary>
-        /// Writes a card address as two big-endian bytes from index inicio of ByteArray. A
-        /// non-numeric address throws, as in GetCadastroCartaoNomeNivel.
-        /// </summary>
-        private void SetEnderecoDoCartao(string endereco, int inicio)
-        {
-            byte[] b = operacao.LongTo2BytesRepresentation(long.Parse(endereco));
-            ByteArray[inicio] = b[0];
-            ByteArray[inicio + 1] = b[1];
-        }
-
-        /// <summary>
-        /// Writes a name as ten bytes from index inicio of ByteArray, the way C2 does: longer
-        /// names are cut to ten characters and unused bytes stay zero.
-        /// </summary>
-        private void SetNomeDoCartao(string nome, int inicio)
-        {
-            for (int i = 0; i < Math.Min(nome.Length, 10); i++)
-            {
-                ByteArray[inicio + i] = Convert.ToByte(nome[i]);
-            }
+            return bytes;
         }
 
         /// <summary>
@@ -54,23 +28,14 @@ namespace Quadatix.Classes
         /// </summary>
         private Cartao GetCartaoDoRetorno(Enumeracoes.ETipoCartao tipo, int inicio, bool comNome)
         {
-            if (BytesRecebidos.Skip(inicio).Take(4).All(b => b == 0))
+            string codigo = GetCodigoDoCartao(RetornoComunicacao.Substring(inicio, 4));
+            if (codigo.Equals("00000000"))
                 return null;
 
-            string codigo = string.Format("{0:X2}{1:X2}{2:X2}{3:X2}", BytesRecebidos[inicio], BytesRecebidos[inicio + 1], BytesRecebidos[inicio + 2], BytesRecebidos[inicio + 3]);
             Cartao cartao = new Cartao(tipo, codigo);
             if (comNome)
                 cartao.Nome = CleanString(RetornoComunicacao.Substring(inicio + 4, 10));
             return cartao;
-        }
-
-        /// <summary>
-        /// Sends the request built in ByteArray and tells whether a valid reply under the same
-        /// letters came back with n data bytes.
-        /// </summary>
-        private bool EnvieConsultaDeCartao(string comando, int n)
-        {
-            return ComunicacaoConcentrador(comando, 1, true, true) && VerifiqueSeRetornoEhValido(comando) && BytesRecebidos[5] == n;
         }
 
         /// <summary>
@@ -93,15 +58,12 @@ namespace Quadatix.Classes
                 {
                     case Enumeracoes.EStatusLeituraDoConcentrador.SeguirComLeitura:
                         int quantidade = BytesRecebidos[7];
-                        if (BytesRecebidos[5] != 2 + quantidade * tamanho)
-                            throw new Exception("Lote de cartões com tamanho inválido.");
-
                         for (int i = 0; i < quantidade; i++)
                         {
                             int inicio = 8 + i * tamanho;
                             Cartao cartao = GetCartaoDoRetorno(tipo, inicio + 2, comNome);
                             if (cartao == null) continue;
-                            cartao.Endereco = ((BytesRecebidos[inicio] << 8) + BytesRecebidos[inicio + 1]).ToString();
+                            cartao.Endereco = GetInteiroDoRetorno(inicio, 2).ToString();
                             cartoes.Add(cartao);
                         }
 
@@ -119,15 +81,6 @@ namespace Quadatix.Classes
             }
         }
 
-        /// <summary>
-        /// Wraps an error the way every method of this class does.
-        /// </summary>
-        private Exception GetErroDeCartao(Exception ex, string descricao, string metodo)
-        {
-            if (ex.Message.Contains("Erro:"))
-                return new Exception(ex.Message);
-            return new Exception(operacao.GetMensagemDeErro(ex, descricao, GetType().Namespace, GetType().ToString(), metodo));
-        }
         #endregion
 
         #region Métodos Públicos - Cartões
@@ -139,17 +92,21 @@ namespace Quadatix.Classes
         {
             try
             {
-                string comando = "CC";
-                SetInicioDoFrame(comando, 5);
-                ByteArray[6] = Convert.ToByte(tipo);
-                SetCodigoDoCartao(codigo, 7);
-                SetFimDoFrame();
+                List<byte> dados = new List<byte>();
+                dados.Add(Convert.ToByte(tipo));
+                dados.AddRange(GetBytesDoCodigoDoCartao(codigo));
 
-                return AguardeConfirmacaoDoConcentrador(comando);
+                return EnvieConfiguracao("CC", dados.ToArray());
             }
             catch (Exception ex)
             {
-                throw GetErroDeCartao(ex, "Erro ao cadastrar um cartão", "SetCadastroDeCartao");
+                string mensagem;
+                if (ex.Message.Contains("Erro:"))
+                    mensagem = ex.Message;
+                else
+                    mensagem = operacao.GetMensagemDeErro(ex, "Erro ao cadastrar um cartão", GetType().Namespace, GetType().ToString(), "SetCadastroDeCartao");
+
+                throw new Exception(mensagem);
             }
         }
 
@@ -160,18 +117,22 @@ namespace Quadatix.Classes
         {
             try
             {
-                string comando = "C1";
-                SetInicioDoFrame(comando, 15);
-                ByteArray[6] = Convert.ToByte(tipo);
-                SetCodigoDoCartao(codigo, 7);
-                SetNomeDoCartao(nome, 11);
-                SetFimDoFrame();
+                List<byte> dados = new List<byte>();
+                dados.Add(Convert.ToByte(tipo));
+                dados.AddRange(GetBytesDoCodigoDoCartao(codigo));
+                dados.AddRange(GetBytesDoTexto(nome, 10));
 
-                return AguardeConfirmacaoDoConcentrador(comando);
+                return EnvieConfiguracao("C1", dados.ToArray());
             }
             catch (Exception ex)
             {
-                throw GetErroDeCartao(ex, "Erro ao cadastrar um cartão com nome", "SetCadastroDeCartaoComNome");
+                string mensagem;
+                if (ex.Message.Contains("Erro:"))
+                    mensagem = ex.Message;
+                else
+                    mensagem = operacao.GetMensagemDeErro(ex, "Erro ao cadastrar um cartão com nome", GetType().Namespace, GetType().ToString(), "SetCadastroDeCartaoComNome");
+
+                throw new Exception(mensagem);
             }
         }
 
@@ -183,13 +144,11 @@ namespace Quadatix.Classes
         {
             try
             {
-                string comando = "N1";
-                SetInicioDoFrame(comando, 3);
-                ByteArray[6] = Convert.ToByte(tipo);
-                SetEnderecoDoCartao(endereco, 7);
-                SetFimDoFrame();
+                List<byte> dados = new List<byte>();
+                dados.Add(Convert.ToByte(tipo));
+                dados.AddRange(operacao.LongTo2BytesRepresentation(long.Parse(endereco)));
 
-                if (EnvieConsultaDeCartao(comando, 5))
+                if (EnvieConsulta("N1", dados.ToArray(), 5))
                 {
                     Cartao cartao = GetCartaoDoRetorno(tipo, 7, false);
                     if (cartao != null) cartao.Endereco = endereco;
@@ -199,7 +158,13 @@ namespace Quadatix.Classes
             }
             catch (Exception ex)
             {
-                throw GetErroDeCartao(ex, "Erro ao buscar os dados de um cartão", "GetCadastroDeCartao");
+                string mensagem;
+                if (ex.Message.Contains("Erro:"))
+                    mensagem = ex.Message;
+                else
+                    mensagem = operacao.GetMensagemDeErro(ex, "Erro ao buscar os dados de um cartão", GetType().Namespace, GetType().ToString(), "GetCadastroDeCartao");
+
+                throw new Exception(mensagem);
             }
         }
 
@@ -211,23 +176,27 @@ namespace Quadatix.Classes
         {
             try
             {
-                string comando = "N2";
-                SetInicioDoFrame(comando, 5);
-                ByteArray[6] = Convert.ToByte(tipo);
-                SetCodigoDoCartao(codigo, 7);
-                SetFimDoFrame();
+                List<byte> dados = new List<byte>();
+                dados.Add(Convert.ToByte(tipo));
+                dados.AddRange(GetBytesDoCodigoDoCartao(codigo));
 
-                if (EnvieConsultaDeCartao(comando, 7))
+                if (EnvieConsulta("N2", dados.ToArray(), 7))
                 {
                     Cartao cartao = GetCartaoDoRetorno(tipo, 9, false);
-                    if (cartao != null) cartao.Endereco = ((BytesRecebidos[7] << 8) + BytesRecebidos[8]).ToString();
+                    if (cartao != null) cartao.Endereco = GetInteiroDoRetorno(7, 2).ToString();
                     return cartao;
                 }
                 return null;
             }
             catch (Exception ex)
             {
-                throw GetErroDeCartao(ex, "Erro ao buscar os dados de um cartão", "GetCadastroDeCartao");
+                string mensagem;
+                if (ex.Message.Contains("Erro:"))
+                    mensagem = ex.Message;
+                else
+                    mensagem = operacao.GetMensagemDeErro(ex, "Erro ao buscar os dados de um cartão", GetType().Namespace, GetType().ToString(), "GetCadastroDeCartao");
+
+                throw new Exception(mensagem);
             }
         }
 
@@ -239,13 +208,11 @@ namespace Quadatix.Classes
         {
             try
             {
-                string comando = "N3";
-                SetInicioDoFrame(comando, 3);
-                ByteArray[6] = Convert.ToByte(tipo);
-                SetEnderecoDoCartao(endereco, 7);
-                SetFimDoFrame();
+                List<byte> dados = new List<byte>();
+                dados.Add(Convert.ToByte(tipo));
+                dados.AddRange(operacao.LongTo2BytesRepresentation(long.Parse(endereco)));
 
-                if (EnvieConsultaDeCartao(comando, 15))
+                if (EnvieConsulta("N3", dados.ToArray(), 15))
                 {
                     Cartao cartao = GetCartaoDoRetorno(tipo, 7, true);
                     if (cartao != null) cartao.Endereco = endereco;
@@ -255,7 +222,13 @@ namespace Quadatix.Classes
             }
             catch (Exception ex)
             {
-                throw GetErroDeCartao(ex, "Erro ao buscar os dados de um cartão com nome", "GetCadastroDeCartaoComNome");
+                string mensagem;
+                if (ex.Message.Contains("Erro:"))
+                    mensagem = ex.Message;
+                else
+                    mensagem = operacao.GetMensagemDeErro(ex, "Erro ao buscar os dados de um cartão com nome", GetType().Namespace, GetType().ToString(), "GetCadastroDeCartaoComNome");
+
+                throw new Exception(mensagem);
             }
         }
 
@@ -270,7 +243,13 @@ namespace Quadatix.Classes
             }
             catch (Exception ex)
             {
-                throw GetErroDeCartao(ex, "Erro ao buscar os cartões de um tipo", "GetArquivoCartoes");
+                string mensagem;
+                if (ex.Message.Contains("Erro:"))
+                    mensagem = ex.Message;
+                else
+                    mensagem = operacao.GetMensagemDeErro(ex, "Erro ao buscar os cartões de um tipo", GetType().Namespace, GetType().ToString(), "GetArquivoCartoes");
+
+                throw new Exception(mensagem);
             }
         }
 
@@ -285,7 +264,13 @@ namespace Quadatix.Classes
             }
             catch (Exception ex)
             {
-                throw GetErroDeCartao(ex, "Erro ao buscar os cartões com nome de um tipo", "GetArquivoCartoesComNome");
+                string mensagem;
+                if (ex.Message.Contains("Erro:"))
+                    mensagem = ex.Message;
+                else
+                    mensagem = operacao.GetMensagemDeErro(ex, "Erro ao buscar os cartões com nome de um tipo", GetType().Namespace, GetType().ToString(), "GetArquivoCartoesComNome");
+
+                throw new Exception(mensagem);
             }
         }
 
@@ -296,17 +281,21 @@ namespace Quadatix.Classes
         {
             try
             {
-                string comando = "D1";
-                SetInicioDoFrame(comando, 5);
-                ByteArray[6] = Convert.ToByte(tipo);
-                SetCodigoDoCartao(codigo, 7);
-                SetFimDoFrame();
+                List<byte> dados = new List<byte>();
+                dados.Add(Convert.ToByte(tipo));
+                dados.AddRange(GetBytesDoCodigoDoCartao(codigo));
 
-                return AguardeConfirmacaoDoConcentrador(comando);
+                return EnvieConfiguracao("D1", dados.ToArray());
             }
             catch (Exception ex)
             {
-                throw GetErroDeCartao(ex, "Erro ao apagar um cartão", "DeletaRegistroDeCartao");
+                string mensagem;
+                if (ex.Message.Contains("Erro:"))
+                    mensagem = ex.Message;
+                else
+                    mensagem = operacao.GetMensagemDeErro(ex, "Erro ao apagar um cartão", GetType().Namespace, GetType().ToString(), "DeletaRegistroDeCartao");
+
+                throw new Exception(mensagem);
             }
         }
 
@@ -317,17 +306,21 @@ namespace Quadatix.Classes
         {
             try
             {
-                string comando = "D2";
-                SetInicioDoFrame(comando, 3);
-                ByteArray[6] = Convert.ToByte(tipo);
-                SetEnderecoDoCartao(endereco, 7);
-                SetFimDoFrame();
+                List<byte> dados = new List<byte>();
+                dados.Add(Convert.ToByte(tipo));
+                dados.AddRange(operacao.LongTo2BytesRepresentation(long.Parse(endereco)));
 
-                return AguardeConfirmacaoDoConcentrador(comando);
+                return EnvieConfiguracao("D2", dados.ToArray());
             }
             catch (Exception ex)
             {
-                throw GetErroDeCartao(ex, "Erro ao apagar um cartão", "DeletaRegistroDeCartao");
+                string mensagem;
+                if (ex.Message.Contains("Erro:"))
+                    mensagem = ex.Message;
+                else
+                    mensagem = operacao.GetMensagemDeErro(ex, "Erro ao apagar um cartão", GetType().Namespace, GetType().ToString(), "DeletaRegistroDeCartao");
+
+                throw new Exception(mensagem);
             }
         }
 
@@ -338,16 +331,17 @@ namespace Quadatix.Classes
         {
             try
             {
-                string comando = "D3";
-                SetInicioDoFrame(comando, 1);
-                ByteArray[6] = Convert.ToByte(tipo);
-                SetFimDoFrame();
-
-                return AguardeConfirmacaoDoConcentrador(comando);
+                return EnvieConfiguracao("D3", new byte[] { Convert.ToByte(tipo) });
             }
             catch (Exception ex)
             {
-                throw GetErroDeCartao(ex, "Erro ao apagar os cartões de um tipo", "DeletaRegistroDeCartao");
+                string mensagem;
+                if (ex.Message.Contains("Erro:"))
+                    mensagem = ex.Message;
+                else
+                    mensagem = operacao.GetMensagemDeErro(ex, "Erro ao apagar os cartões de um tipo", GetType().Namespace, GetType().ToString(), "DeletaRegistroDeCartao");
+
+                throw new Exception(mensagem);
             }
         }
         #endregion

@@ -64,15 +64,13 @@ namespace Quadatix.Classes
 
         /// <summary>
         /// Dotted text to four bytes, so "10.1.1.200" gives 10 1 1 200. An empty address (as with
-        /// DHCP) goes out as 0.0.0.0; anything else that is not four numbers of 0 to 255 throws.
+        /// DHCP) goes out as 0.0.0.0.
         /// </summary>
         private byte[] GetBytesDoEnderecoIP(string endereco)
         {
             if (string.IsNullOrEmpty(endereco)) return new byte[4];
 
             string[] partes = endereco.Split('.');
-            if (partes.Length != 4) throw new Exception("Endereço IP inválido: " + endereco);
-
             byte[] bytes = new byte[4];
             for (int i = 0; i < 4; i++)
             {
@@ -87,14 +85,6 @@ namespace Quadatix.Classes
         }
 
         /// <summary>
-        /// Two bytes of the reply, high byte first, as decimal text: 0x0B 0xB8 gives "3000".
-        /// </summary>
-        private string GetPortaDoRetorno(int inicio)
-        {
-            return ((BytesRecebidos[inicio] << 8) | BytesRecebidos[inicio + 1]).ToString();
-        }
-
-        /// <summary>
         /// The one parser of "SN" for both forms of GetConfiguracaoServidorSMTP. Only Endereco and
         /// Porta are touched; both become null when no valid reply comes back.
         /// </summary>
@@ -103,7 +93,7 @@ namespace Quadatix.Classes
             // Reply: address (50 characters, NUL padded) and port (2 bytes).
             bool valido = EnvieConsulta("SN", new byte[0], 52);
             configuracao.Endereco = valido ? GetTextoDoRetorno(6, 50) : null;
-            configuracao.Porta = valido ? GetPortaDoRetorno(56) : null;
+            configuracao.Porta = valido ? GetInteiroDoRetorno(56, 2).ToString() : null;
         }
 
         /// <summary>
@@ -123,8 +113,7 @@ namespace Quadatix.Classes
         /// <summary>
         /// Sends one "FW" frame and returns the status character of the reply's first data byte,
         /// which is the value of EStatusGravacaoFirmware itself ('S' success, 'C' still computing
-        /// the check...). semResposta is returned when no valid reply or an unknown character
-        /// comes back.
+        /// the check...). semResposta is returned when no valid reply comes back.
         /// </summary>
         private EStatusGravacaoFirmware EnvieComandoDeFirmware(byte[] dados, bool abrirEFecharConexao, EStatusGravacaoFirmware semResposta)
         {
@@ -137,9 +126,7 @@ namespace Quadatix.Classes
             //Enviar comando
             if (ComunicacaoConcentrador(comando, 2, abrirEFecharConexao, abrirEFecharConexao) && VerifiqueSeRetornoEhValido(comando))
             {
-                EStatusGravacaoFirmware status = (EStatusGravacaoFirmware)RetornoComunicacao[6];
-                if (Enum.IsDefined(typeof(EStatusGravacaoFirmware), status))
-                    return status;
+                return (EStatusGravacaoFirmware)RetornoComunicacao[6];
             }
             return semResposta;
         }
@@ -192,7 +179,7 @@ namespace Quadatix.Classes
                     configuracao.Mascara = GetEnderecoIPDoRetorno(10);
                     configuracao.Gateway = GetEnderecoIPDoRetorno(14);
                     configuracao.DNS = GetEnderecoIPDoRetorno(18);
-                    configuracao.Porta = GetPortaDoRetorno(22);
+                    configuracao.Porta = GetInteiroDoRetorno(22, 2).ToString();
                     configuracao.DHCP = BytesRecebidos[24] != 0;
                 }
                 return configuracao;

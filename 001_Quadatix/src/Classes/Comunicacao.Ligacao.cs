@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Ports;
-using System.Linq;
 using System.Net.Sockets;
 using Microsoft.Win32;
 using LibUsbDotNet.LibUsb;
@@ -163,7 +162,7 @@ namespace Quadatix.Classes
             PortaTCPConecta = int.TryParse(Parametros[(int)EParametrosComunicacao.PortaTCP], out valor) ? valor : PortaTCPFixa;
             ProtocoloSerial = Parametros[(int)EParametrosComunicacao.ProtocoloSerial];
             USBSerial = tipoComunicacao == ETipoComunicacao.USB_Serial;
-            USBPortsSerial = SerialPort.GetPortNames().ToList();
+            USBPortsSerial = new List<string>(SerialPort.GetPortNames());
         }
 
         #endregion
@@ -189,7 +188,12 @@ namespace Quadatix.Classes
                         if (!int.TryParse(Parametros[(int)EParametrosComunicacao.VID], out vid)) vid = VIDPadrao;
                         if (!int.TryParse(Parametros[(int)EParametrosComunicacao.PID], out pid)) pid = PIDPadrao;
                         contextoUSB = new UsbContext();
-                        IUsbDevice dispositivo = contextoUSB.List().FirstOrDefault(d => d.VendorId == vid && d.ProductId == pid);
+                        IUsbDevice dispositivo = null;
+                        foreach (IUsbDevice encontrado in contextoUSB.List())
+                        {
+                            if (dispositivo == null && encontrado.VendorId == vid && encontrado.ProductId == pid)
+                                dispositivo = encontrado;
+                        }
                         if (dispositivo == null) throw new Exception("Dispositivo USB não encontrado.");
                         dispositivo.Open();
                         dispositivo.ClaimInterface(0);
@@ -366,7 +370,12 @@ namespace Quadatix.Classes
                 }
                 RX = false;
 
-                RetornoComunicacao = new string(BytesRecebidos.Select(b => (char)b).ToArray());
+                char[] caracteres = new char[BytesRecebidos.Count];
+                for (int i = 0; i < BytesRecebidos.Count; i++)
+                {
+                    caracteres[i] = Convert.ToChar(BytesRecebidos[i]);
+                }
+                RetornoComunicacao = new string(caracteres);
                 ErroDeComunicacao = !(QuadroCompleto() && BytesRecebidos[BytesRecebidos.Count - 1] == '>' && RetornoComunicacao.Substring(3, 2).Equals(strComando));
                 return !ErroDeComunicacao;
             }
@@ -524,6 +533,18 @@ namespace Quadatix.Classes
         }
 
         /// <summary>
+        /// quantidade bytes of the reply from index inicio as one big-endian number: 0x0B 0xB8
+        /// gives 3000.
+        /// </summary>
+        private long GetInteiroDoRetorno(int inicio, int quantidade)
+        {
+            long valor = 0;
+            for (int i = inicio; i < inicio + quantidade; i++)
+                valor = (valor << 8) | BytesRecebidos[i];
+            return valor;
+        }
+
+        /// <summary>
         /// A whole number of units as text with casas decimals, a comma and no thousands
         /// separator, whatever the culture: 12345678 with 3 gives "12345,678".
         /// </summary>
@@ -580,7 +601,21 @@ namespace Quadatix.Classes
 
         private string CleanString(string texto)
         {
-            return new string(texto.Where(c => !char.IsControl(c)).ToArray()).Trim();
+            string limpo = string.Empty;
+            foreach (char caractere in texto)
+            {
+                if (!char.IsControl(caractere)) limpo += caractere;
+            }
+            return limpo.Trim();
+        }
+
+        /// <summary>
+        /// A card code as the hex digits of four bytes, one character per byte as in
+        /// RetornoComunicacao: 00 00 1A 2B gives "00001A2B".
+        /// </summary>
+        private string GetCodigoDoCartao(string bytes)
+        {
+            return string.Format("{0:X2}{1:X2}{2:X2}{3:X2}", Convert.ToByte(bytes[0]), Convert.ToByte(bytes[1]), Convert.ToByte(bytes[2]), Convert.ToByte(bytes[3]));
         }
 
         /// <summary>
@@ -589,7 +624,7 @@ namespace Quadatix.Classes
         /// </summary>
         private Cartao SetCartaoNomeNivel(string retorno)
         {
-            string codigo = string.Concat(retorno.Substring(0, 4).Select(c => Convert.ToByte(c).ToString("X2")));
+            string codigo = GetCodigoDoCartao(retorno);
             if (codigo.Equals("00000000")) return null;
 
             return new Cartao

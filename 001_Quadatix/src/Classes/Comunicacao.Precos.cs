@@ -15,14 +15,11 @@ namespace Quadatix.Classes
         /// <summary>
         /// Writes the digits into ByteArray as BCD pairs from index inicio, left-padded with
         /// zeros to fill quantidadeDeBytes bytes: "2599" in four bytes goes out as 00 00 25 99.
-        /// More digits than fit, or a character that is not a digit, throws.
+        /// A character that is not a digit makes int.Parse throw.
         /// </summary>
         private void SetDigitosBCD(string digitos, int inicio, int quantidadeDeBytes)
         {
             digitos = (digitos ?? string.Empty).PadLeft(quantidadeDeBytes * 2, '0');
-            if (digitos.Length > quantidadeDeBytes * 2 || !validar.ValidaNumero(digitos))
-                throw new Exception(string.Format("Valor inválido: {0}.", digitos));
-
             for (int i = 0; i < quantidadeDeBytes; i++)
             {
                 ByteArray[inicio + i] = operacao.IntToBCD(int.Parse(digitos.Substring(i * 2, 2)));
@@ -31,32 +28,16 @@ namespace Quadatix.Classes
 
         /// <summary>
         /// Asks for one nozzle's record with a get command whose only data byte is the nozzle
-        /// number, with up to three sends as in GetPrecoDoBicoNivel. Returns true when a record
-        /// of tamanho data bytes for that nozzle arrived; a one-byte 'p' or 'e' reply throws.
+        /// number. Returns true when a record of tamanho data bytes for that nozzle arrived; a
+        /// one-byte 'p' or 'e' reply throws, as in GetPrecoDoBicoNivel.
         /// </summary>
         private bool LeiaRegistroDoBico(string comando, int numeroBico, int tamanho)
         {
-            SetInicioDoFrame(comando, 1);
-            ByteArray[6] = Convert.ToByte(numeroBico);
-            SetFimDoFrame();
+            if (EnvieConsulta(comando, new byte[] { Convert.ToByte(numeroBico) }, tamanho))
+                return BytesRecebidos[6] == numeroBico;
 
-            for (int i = 1; i <= 3; i++)
-            {
-                if (bstop) break;
-                //Enviar comando
-                if (ComunicacaoConcentrador(comando, 2, true, true) && VerifiqueSeRetornoEhValido(comando))
-                {
-                    if (BytesRecebidos[5] == 1)
-                    {
-                        if (RetornoComunicacao[6].Equals('p')) throw new Exception("Bico inexistente.");
-                        if (RetornoComunicacao[6].Equals('e')) throw new Exception("Erro na leitura.");
-                    }
-                    else if (BytesRecebidos[5] == tamanho && BytesRecebidos[6] == numeroBico)
-                    {
-                        return true;
-                    }
-                }
-            }
+            if (BytesRecebidos.Count == 9 && RetornoComunicacao[6].Equals('p')) throw new Exception("Bico inexistente.");
+            if (BytesRecebidos.Count == 9 && RetornoComunicacao[6].Equals('e')) throw new Exception("Erro na leitura.");
             return false;
         }
 
@@ -78,16 +59,16 @@ namespace Quadatix.Classes
 
         /// <summary>
         /// The Cob forms carry the nozzle in the first two characters and the digits after them,
-        /// as SetPreset and VBSetPPL do: "032599" is nozzle 3 with 2599.
+        /// as SetPreset and VBSetPPL do: "032599" is nozzle 3 with 2599. Error.None when both
+        /// are numbers.
         /// </summary>
-        private Error ExecuteComandoCob(string dados, Func<int, string, EStatusComando> comando)
+        private Error ValideDadosCob(string dados)
         {
             if (dados == null || dados.Length < 2 || !validar.ValidaNumero(dados.Substring(0, 2)))
                 return Error.ErroCodBico;
             if (!validar.ValidaNumero(dados.Substring(2)))
                 return Error.ErroString;
-
-            return GetErroLegado(comando(int.Parse(dados.Substring(0, 2)), dados.Substring(2)));
+            return Error.None;
         }
 
         #endregion
@@ -231,7 +212,11 @@ namespace Quadatix.Classes
         /// </summary>
         public Error CobAlteraPreco(string dados)
         {
-            return ExecuteComandoCob(dados, SetPrecoBico);
+            Error erro = ValideDadosCob(dados);
+            if (erro != Error.None)
+                return erro;
+
+            return GetErroLegado(SetPrecoBico(int.Parse(dados.Substring(0, 2)), dados.Substring(2)));
         }
 
         /// <summary>
@@ -467,7 +452,11 @@ namespace Quadatix.Classes
         /// </summary>
         public Error CobPreset(string dados)
         {
-            return ExecuteComandoCob(dados, SetValorAbastecimento);
+            Error erro = ValideDadosCob(dados);
+            if (erro != Error.None)
+                return erro;
+
+            return GetErroLegado(SetValorAbastecimento(int.Parse(dados.Substring(0, 2)), dados.Substring(2)));
         }
 
         #endregion

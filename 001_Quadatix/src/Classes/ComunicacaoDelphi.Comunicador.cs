@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Runtime.InteropServices;
 using Quadatix.Enumeracoes;
 using Quadatix.Estruturas_de_Dados;
@@ -67,7 +66,11 @@ namespace Quadatix.Classes
         /// </summary>
         private string GetCheck2(string texto)
         {
-            List<byte> bytes = texto.Select(c => Convert.ToByte(c)).ToList();
+            List<byte> bytes = new List<byte>();
+            foreach (char caractere in texto)
+            {
+                bytes.Add(Convert.ToByte(caractere));
+            }
             bytes.Add(0);
             bytes.Add(0);
             return GetCheck(bytes).ToString("X2");
