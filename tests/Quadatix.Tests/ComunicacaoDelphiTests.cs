@@ -29,6 +29,9 @@ namespace Quadatix.Tests
             // The registry points nowhere until the client's own call.
             new Comunicacao().SetConfiguracoesNoRegistro(ETipoComunicacao.TCPIP, "", "", "", "127.0.0.1", "1");
             ComunicacaoDelphi delphi = new ComunicacaoDelphi();
+            // Without a link the preset's own failure reaches the caller.
+            Error semLigacao = Error.None;
+            Assert.Contains("Erro:", Assert.Throws<Exception>(() => delphi.RefPreset("3", 10.0, ref semLigacao)).Message);
             Assert.True(delphi.SetConfiguracoesNoRegistro(ETipoComunicacao.TCPIP, "", "", "", "127.0.0.1", f.Porta.ToString()));
 
             // A call that builds its own frame.
@@ -64,6 +67,9 @@ namespace Quadatix.Tests
             ComunicacaoDelphi delphi = new ComunicacaoDelphi();
             Assert.Equal(Error.ErroCodBico, delphi.Preset("3a", 10.0));
             Assert.Equal("FALHA", delphi.LeSTEncerrante("L", "x"));
+            Error erro = Error.None;
+            delphi.RefPreset("3a", 10.0, ref erro);
+            Assert.Equal(Error.ErroCodBico, erro);
             Assert.Empty(f.Controlador.Abastecimentos);
         }
     }

@@ -47,7 +47,7 @@ namespace Quadatix.Tests
             Assert.Equal("<Bico PosicaoFisica='2'><EnderecoLogico>1</EnderecoLogico><PosicaoLogica>0</PosicaoLogica><Numero>3</Numero>" +
                          "<Combustivel><Codigo>4</Codigo><Descricao/></Combustivel>" +
                          "<LeitorDeCartao><IDCPU>7</IDCPU><PortaCPU>2</PortaCPU></LeitorDeCartao></Bico>", bico.ToXML());
-            Assert.Contains("<Preco>5,459</Preco>", bico.ToPrecoXML());
+            Assert.Contains("<Preco>5.459</Preco>", bico.ToPrecoXML());
         }
 
         [Fact]
@@ -76,6 +76,7 @@ namespace Quadatix.Tests
             Assert.True(cartao.Equals(new Cartao(ETipoCartao.Cliente, "1A2B", "Jo Ão-1")));
             Assert.False(cartao.Equals(new Cartao(ETipoCartao.Veiculo, "1A2B", "Jo Ão-1")));
             Assert.False(cartao.Equals(null));
+            Assert.Single(new System.Collections.Generic.HashSet<Cartao> { cartao, new Cartao(ETipoCartao.Cliente, "1A2B", "Jo Ão-1") });
 
             Assert.Equal("Cliente                             1A2B                  Jo Ão-1", cartao.ToString());
         }
@@ -88,6 +89,8 @@ namespace Quadatix.Tests
             Assert.StartsWith("<Tank Addr=\"2\"><Name>Tanque de diesel S10 nume</Name>", xml);
             Assert.Contains("<Enabled>1</Enabled>", xml);
             Assert.Contains("<TankType>3</TankType>", xml);
+            tank.Name = "Diesel S10 & S500";
+            Assert.Contains("<Name>Diesel S10 &amp; S500</Name>", tank.ToXML());
 
             Assert.Equal(0.573, tank.GetTankInclination(10, 20, 1000), 3);
             Assert.Equal(tank.GetTankInclination(20, 10, 1000), tank.GetTankInclination(10, 20, 1000));

@@ -101,6 +101,12 @@ namespace Quadatix.Tests
             dados = "3";
             c.VBLePPL(ref dados);
             Assert.Equal(4.629, Numero(dados), 3);
+
+            // A nozzle that gives no status leaves no price.
+            f.Controlador.Comandos.Remove("SB");
+            dados = "3";
+            c.VBLePPL(ref dados);
+            Assert.Equal(string.Empty, dados);
         }
 
         [Fact]
@@ -233,8 +239,11 @@ namespace Quadatix.Tests
         public void BicoNaoNumerico_ErroCodBico()
         {
             var b = Configure(3, 2599);
+            Configure(0, 2599);
             var c = f.NovaComunicacao();
             string dados = "?b";
+            string bico = "3a";
+            Error status = Error.None;
 
             Assert.Equal(Error.ErroCodBico, c.AlteraPreco("x", 1.0, 3));
             Assert.Equal(Error.ErroCodBico, c.AutoLibera("3a"));
@@ -246,6 +255,15 @@ namespace Quadatix.Tests
             Assert.Equal(Error.ErroString, c.CobPreset("03x0"));
             Assert.Equal("FALHA", c.LeSTEncerrante("L", "x"));
             Assert.Equal(0, c.LePPL("x"));
+            c.RefPreset("x", 1.0, ref status);
+            Assert.Equal(Error.ErroCodBico, status);
+            // Nothing is sent for nozzle 0 in place of the rejected code.
+            c.VBSetAutoLibera(ref bico);
+            Assert.Equal("00", bico);
+            bico = "3a";
+            c.VBSetBloqueiaBico(ref bico);
+            Assert.Equal("00", bico);
+            Assert.Empty(f.Controlador.Log);
             Assert.Equal('L', b.Status);
             Assert.Equal(2599, b.Precos[0]);
             Assert.Empty(f.Controlador.Abastecimentos);

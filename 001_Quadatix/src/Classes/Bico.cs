@@ -161,10 +161,10 @@ namespace Quadatix.Classes
         public string StrFmtValorPorLitro(bool? zero = false)
         {
             // zero == true skips the price conversion entirely. Otherwise the integer price is
-            // padded to four digits, and the comma goes VirgulaPU digits from the right. For
-            // example, 2.31 with VirgulaPU 2 gives 231, then "0231", then "02,31". VirgulaPU must
-            // be between 0 and 4 or Substring throws.
-            string aux = zero == true ? "0000" : (ValorIntPorLitro().ToString("0000")).Substring(0, 4);
+            // padded to at least four digits, and the comma goes VirgulaPU digits from the right.
+            // For example, 2.31 with VirgulaPU 2 gives 231, then "0231", then "02,31", and 10.000
+            // with VirgulaPU 3 gives "10,000". A VirgulaPU above the digit count makes Substring throw.
+            string aux = zero == true ? "0000" : ValorIntPorLitro().ToString("0000");
             return string.Format("{0},{1}", aux.Substring(0, aux.Length - VirgulaPU), aux.Substring(aux.Length - VirgulaPU));
         }
 
@@ -458,7 +458,7 @@ namespace Quadatix.Classes
                 // element is always present.
                 if (this.combustivel.Descricao != null && !this.combustivel.Descricao.Equals(string.Empty))
                 {
-                    strbuilder.AppendFormat("<Descricao>{0}</Descricao>", this.combustivel.Descricao);
+                    strbuilder.AppendFormat("<Descricao>{0}</Descricao>", System.Security.SecurityElement.Escape(this.combustivel.Descricao));
                 }
                 else
                 {
@@ -495,9 +495,8 @@ namespace Quadatix.Classes
 
                 strbuilder.AppendFormat("<Numero>{0}</Numero>", this.intNumero);
 
-                // N3 here follows the current thread culture, so both the decimal separator and
-                // the thousands grouping depend on where this runs.
-                strbuilder.AppendFormat("<Preco>{0:N3}</Preco>", this.ValorPorLitro);
+                // The invariant text computed above, so the price reads the same on every machine.
+                strbuilder.AppendFormat("<Preco>{0}</Preco>", preco);
 
                 strbuilder.Append("</Bico>");
 

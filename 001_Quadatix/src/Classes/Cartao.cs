@@ -113,7 +113,14 @@ namespace Quadatix.Classes
             return string.Format("{0}          {1}          {2}", this.tipo.ToString().PadRight(15), this.Codigo.PadLeft(15), nomeExt.PadLeft(15));
         }
 
-        public override int GetHashCode() { return base.GetHashCode(); }
+        /// <summary>
+        /// Built from the same fields as Equals, so equal cards share one hash code.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            return this.tipo.GetHashCode() ^ (this.strCodigo ?? string.Empty).GetHashCode() ^ (this.strEndereco ?? string.Empty).GetHashCode() ^
+                   this.Nivel.GetHashCode() ^ (this.Nome ?? string.Empty).GetHashCode();
+        }
     }
 
 }

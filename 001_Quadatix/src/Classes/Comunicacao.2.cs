@@ -65,9 +65,10 @@ namespace Quadatix.Classes
                             Tmp.SerialNumber = ((BytesRecebidos[index++] << 8) & 0xFF00);
                             Tmp.SerialNumber += (BytesRecebidos[index++] & 0xFF);
                             var area = BytesRecebidos.ToArray();
-                            // The name is a fixed 12-byte field starting at index 11. NUL padding
+                            // The name is a fixed 12-byte field starting at index 11, one Latin-1
+                            // byte a character as SetEnvironmentSensorConfig writes it. NUL padding
                             // is removed before CleanString.
-                            Tmp.Name = CleanString(Encoding.UTF8.GetString(area, index, 12).Replace("\0", ""));
+                            Tmp.Name = CleanString(Encoding.GetEncoding("ISO-8859-1").GetString(area, index, 12).Replace("\0", ""));
                         }
                     }
                 }

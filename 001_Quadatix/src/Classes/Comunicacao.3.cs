@@ -81,9 +81,10 @@ namespace Quadatix.Classes
             if (validar.ValidaNumero(dados))
             {
                 // dados must already be a valid number, and it is replaced in place by the
-                // nozzle's price per litre. Otherwise it is replaced by an empty string.
+                // nozzle's price per litre. Otherwise, or when the nozzle gives no status, it is
+                // replaced by an empty string.
                 var bico = GetStatusBico(int.Parse(dados));
-                dados = bico.ValorPorLitro.ToString();
+                dados = bico == null ? string.Empty : bico.ValorPorLitro.ToString();
 
             }
             else
@@ -131,6 +132,7 @@ namespace Quadatix.Classes
             if (!validar.ValidaNumero(bico))
             {
                 bico = "00";
+                return;
             }
 
             if (DesbloquearBico(int.Parse(bico)) != EStatusComando.ComandoProcessadoComSucesso)
@@ -144,6 +146,7 @@ namespace Quadatix.Classes
             if (!validar.ValidaNumero(bico))
             {
                 bico = "00";
+                return;
             }
 
             // When the controller does not report success, bico is set back to "00" as the failure
@@ -227,7 +230,8 @@ namespace Quadatix.Classes
             {
                 if (!validar.ValidaNumero(bico))
                 {
-                   status = Error.None;
+                   status = Error.ErroCodBico;
+                   return;
                 }
 
                 // The value goes out as centavos, with two decimals whatever the culture: 12.5
@@ -248,9 +252,9 @@ namespace Quadatix.Classes
                         break;
                 }                
             }
-            catch
+            catch (Exception e)
             {
-                status = Error.ErroString;  
+                throw e;
             }
         }
     #endregion

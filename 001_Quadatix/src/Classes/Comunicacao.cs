@@ -166,7 +166,7 @@ namespace Quadatix.Classes
                     }
                 } while (statusProcessamento != Enumeracoes.EStatusComando.ComandoProcessadoComSucesso && contador <= 5);
 
-                return (statusProcessamento == Enumeracoes.EStatusComando.ComandoProcessadoComSucesso && contador <= 5);
+                return statusProcessamento == Enumeracoes.EStatusComando.ComandoProcessadoComSucesso;
             }
             catch (Exception ex)
             {
@@ -263,7 +263,7 @@ namespace Quadatix.Classes
                     }
                 } while (statusProcessamento != Enumeracoes.EStatusComando.ComandoProcessadoComSucesso && contador <= 5);
 
-                return (statusProcessamento == Enumeracoes.EStatusComando.ComandoProcessadoComSucesso && contador <= 5);
+                return statusProcessamento == Enumeracoes.EStatusComando.ComandoProcessadoComSucesso;
             }
             catch (Exception ex)
             {
@@ -327,7 +327,7 @@ namespace Quadatix.Classes
 
             } while (statusProcessamento != Enumeracoes.EStatusComando.ComandoProcessadoComSucesso && contador <= 5);
             
-            return (statusProcessamento == Enumeracoes.EStatusComando.ComandoProcessadoComSucesso && contador <= 5);
+            return statusProcessamento == Enumeracoes.EStatusComando.ComandoProcessadoComSucesso;
         }
 
         #endregion

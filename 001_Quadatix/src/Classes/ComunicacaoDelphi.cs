@@ -884,11 +884,11 @@ namespace Quadatix.Classes
             try
             {
                // dados carries the nozzle number in and the unit price out. It becomes empty when
-               // the input is not a number.
+               // the input is not a number or the nozzle gives no status.
                if (validar.ValidaNumero(dados))
                {
                    bicoRetorno = GetStatusBico(int.Parse(dados));
-                   dados = bicoRetorno.ValorPorLitro.ToString();
+                   dados = bicoRetorno == null ? string.Empty : bicoRetorno.ValorPorLitro.ToString();
                }
                else
                {
@@ -950,6 +950,7 @@ namespace Quadatix.Classes
                 if (!validar.ValidaNumero(bico))
                 {
                     bico = "00";
+                    return;
                 }
 
                 if (DesbloquearBico(int.Parse(bico)) != EStatusComando.ComandoProcessadoComSucesso)
@@ -971,6 +972,7 @@ namespace Quadatix.Classes
                 if (!validar.ValidaNumero(bico))
                 {
                     bico = "00";
+                    return;
                 }
 
                 if (BloquearBico(int.Parse(bico)) !=EStatusComando.ComandoProcessadoComSucesso)
@@ -1075,7 +1077,8 @@ namespace Quadatix.Classes
             {
               if(!validar.ValidaNumero(bico))
               {
-                status = Error.None;
+                status = Error.ErroCodBico;
+                return;
               }
 
               switch (SetValorAbastecimento(int.Parse(bico), valor.ToString("0.00").Replace(",", ".").Replace(".", "")))
@@ -1094,9 +1097,9 @@ namespace Quadatix.Classes
                             break;
                     }
             }
-            catch 
+            catch (Exception e)
             {
-                status = Error.ErroString;
+                throw e;
             }
         }
 

@@ -96,7 +96,7 @@ namespace Quadatix.Classes
 
                 strbuilder.Append("<Combustiveis>");
                 foreach (SCombustivel combustivel in this.Combustiveis)
-                    strbuilder.AppendFormat("<Combustivel Codigo='{0}' Grupo='{1}'>{2}</Combustivel>", combustivel.Codigo, combustivel.Grupo, combustivel.Descricao);
+                    strbuilder.AppendFormat("<Combustivel Codigo='{0}' Grupo='{1}'>{2}</Combustivel>", combustivel.Codigo, combustivel.Grupo, System.Security.SecurityElement.Escape(combustivel.Descricao));
                 strbuilder.Append("</Combustiveis>");
             }
 

@@ -204,7 +204,7 @@ namespace Quadatix.Classes
             try
             {
                 sbTank.AppendFormat("<Tank Addr=\"{0}\">", Addr);
-                sbTank.AppendFormat("<Name>{0}</Name>", Name);
+                sbTank.AppendFormat("<Name>{0}</Name>", System.Security.SecurityElement.Escape(Name));
                 sbTank.AppendFormat("<SerialNumber>{0}</SerialNumber>", SerialNumber);
                 // Booleans are written as 1 and 0, not True or False.
                 sbTank.AppendFormat("<Enabled>{0}</Enabled>", (Enabled ? "1" : "0"));
