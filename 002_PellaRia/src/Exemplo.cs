@@ -30,9 +30,9 @@ namespace PellaRia
                 // name.
                 quadatixDll.SetConfiguracoesNoRegistro(ETipoComunicacao.Serial, new string[] { nomePortaCom, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty,string.Empty });
                 // A new Comunicacao is created after the settings are written, so later calls go
-                // through an instance built after the change. PAF_ECF_COMM is set only in the
-                // constructor, not on these new instances.
-                quadatixDll = new Comunicacao();
+                // through an instance built after the change, with PAF_ECF_COMM set as in the
+                // constructor.
+                quadatixDll = new Comunicacao { PAF_ECF_COMM = true };
             }
             catch (Exception)
             {
@@ -52,7 +52,7 @@ namespace PellaRia
                 quadatixDll.SetConfiguracoesNoRegistro(ETipoComunicacao.USB, new string[] { string.Empty, string.Empty, string.Empty,
                                                                                         string.Empty, string.Empty, string.Empty,
                                                                                         string.Empty, string.Empty, string.Empty });
-                quadatixDll = new Comunicacao();
+                quadatixDll = new Comunicacao { PAF_ECF_COMM = true };
             }
             catch (Exception)
             {
@@ -70,7 +70,7 @@ namespace PellaRia
                 quadatixDll.SetConfiguracoesNoRegistro(ETipoComunicacao.TCPIP, new string[] { string.Empty, string.Empty , string.Empty,
                                                                                         ip, porta, mascara, dns, gateway,
                                                                                        (dhcp ? "1" : "0") });
-                quadatixDll = new Comunicacao();
+                quadatixDll = new Comunicacao { PAF_ECF_COMM = true };
             }
             catch (Exception)
             {
@@ -157,13 +157,15 @@ namespace PellaRia
 
                 // The clock is sent as a 12-character string yyMMddHHmmss, and every field is
                 // zero-padded to two digits. For example, hour 7 and minute 5 become "07" and
-                // "05". Substring(2, 2) keeps the last two digits of a four-digit year.
-                string dataHoraAtual = DateTime.Now.Year.ToString().Substring(2, 2);
-                dataHoraAtual += DateTime.Now.Month.ToString().PadLeft(2, '0');
-                dataHoraAtual += DateTime.Now.Day.ToString().PadLeft(2, '0');
-                dataHoraAtual += DateTime.Now.Hour.ToString().PadLeft(2, '0');
-                dataHoraAtual += DateTime.Now.Minute.ToString().PadLeft(2, '0');
-                dataHoraAtual += DateTime.Now.Second.ToString().PadLeft(2, '0');
+                // "05". Substring(2, 2) keeps the last two digits of a four-digit year. Every
+                // field comes from the one instant read here.
+                DateTime agora = DateTime.Now;
+                string dataHoraAtual = agora.Year.ToString().Substring(2, 2);
+                dataHoraAtual += agora.Month.ToString().PadLeft(2, '0');
+                dataHoraAtual += agora.Day.ToString().PadLeft(2, '0');
+                dataHoraAtual += agora.Hour.ToString().PadLeft(2, '0');
+                dataHoraAtual += agora.Minute.ToString().PadLeft(2, '0');
+                dataHoraAtual += agora.Second.ToString().PadLeft(2, '0');
                 
                 quadatixDll.SetRelogioConcentrador(dataHoraAtual);
 

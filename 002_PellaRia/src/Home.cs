@@ -81,9 +81,9 @@ namespace PellaRia
         {
             this.InitializeComponent();
             this.exemplo = new Exemplo();
-            // Interval is left at its default of 100 ms. This timer is created here rather than in
-            // components, and only tsbStart and tsbPause start and stop it.
-            this.timer = new System.Windows.Forms.Timer();
+            // One reading a second. This timer is created here rather than in components, and only
+            // tsbStart and tsbPause start and stop it.
+            this.timer = new System.Windows.Forms.Timer { Interval = 0x3e8 };
             this.timer.Tick += new EventHandler(this.timer_Tick);
         }
 
@@ -747,15 +747,13 @@ namespace PellaRia
                             string str2 = (statusTodosBicos.Length >= 0x20) ? statusTodosBicos.Substring(0, 0x20) : statusTodosBicos;
                             str = str + str2;
                             primeiro = false;
-                            // A length that is an exact multiple of 32 ends the loop on an empty
-                            // slice. For example, 64 characters leave a trailing empty line after
-                            // a final newline.
-                            if (str2.Length < 0x20)
+                            // The last chunk ends the loop, so 64 characters give two lines and
+                            // no empty one after them.
+                            if (statusTodosBicos.Length <= 0x20)
                             {
                                 break;
                             }
-                            // Drops the chunk just appended. The loop ends only when a chunk
-                            // shorter than 32 is taken.
+                            // Drops the chunk just appended.
                             statusTodosBicos = statusTodosBicos.Substring(str2.Length);
                         }
                     }
@@ -803,7 +801,7 @@ namespace PellaRia
         private void Home_Load(object sender, EventArgs e)
         {
             Version version = Assembly.GetEntryAssembly().GetName().Version;
-            this.Text = string.Format("Exemplo Quadatix C# v.{0}.{1}.{2}", version.Major, version.Minor, version.Revision);
+            this.Text = string.Format("Exemplo Quadatix C# v.{0}.{1}.{2}", version.Major, version.Minor, version.Build);
         }
 
         private void timer_Tick(object sender, EventArgs e)
@@ -811,19 +809,13 @@ namespace PellaRia
             try
             {
                 DateTime relogioConcentradorTest = this.exemplo.GetRelogioConcentradorTest();
-                // A reading is skipped when its text in the current culture's format equals the
-                // default DateTime written as dd/MM/yyyy HH:mm:ss. Under a culture with another
-                // date format, the default value is not filtered.
-                if (!relogioConcentradorTest.ToString().Equals("01/01/0001 00:00:00"))
+                // A reading is skipped when it is the default DateTime, whatever the culture.
+                if (relogioConcentradorTest != default(DateTime))
                 {
                     // Each reading is appended, so the text grows until the refresh button clears
                     // it.
                     this.txtPoolRelogio.Text = this.txtPoolRelogio.Text + string.Format("Data :{0}. \r\n", relogioConcentradorTest);
                 }
-                // The Windows Forms timer raises Tick on the UI thread, so this sleep holds the
-                // form for 1000 ms on every tick. The polling rate is therefore set mostly by this
-                // sleep, not by the timer interval.
-                Thread.Sleep(0x3e8);
             }
             catch (Exception exception)
             {
