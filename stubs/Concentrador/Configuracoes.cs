@@ -1,7 +1,7 @@
 // Part of the stand-in for the fuel-pump controller (a device these machines lack): the settings
 // the library writes (LAN, e-mail, fuel types, totals schedule), the firmware upload, the
 // controller's log and the table files, answered as Comunicacao.Configuracao.cs and
-// Comunicacao.3.cs build and parse them.
+// Comunicacao.LegadoTabelasEFrota.cs build and parse them.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,6 @@
 // Part of the stand-in for the fuel-pump controller (a device these machines lack): tanks, meters,
 // deliveries, environment sensors and the Quadatix Frota settings and records, answered in the
-// layouts that Comunicacao.2.cs and Comunicacao.3.cs read.
+// layouts that Comunicacao.SensoresTanquesEFrota.cs and Comunicacao.LegadoTabelasEFrota.cs read.
 using System;
 using System.Collections.Generic;
 using System.Linq;
