@@ -107,8 +107,7 @@ namespace Quadatix.Stubs
         static IEnumerable<byte> Registro(CartaoSimulado c, int tamanho)
         {
             if (c == null) return new byte[tamanho];
-            var bytes = BytesDoCodigo(c.Codigo).Concat(c.Nome).Concat(new[] { c.Nivel });
-            return bytes.Take(tamanho);
+            return BytesDoCodigo(c.Codigo).Concat(c.Nome).Concat(new[] { c.Nivel }).Take(tamanho);
         }
 
         /// <summary>

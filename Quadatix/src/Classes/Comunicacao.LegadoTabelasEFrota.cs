@@ -62,9 +62,9 @@ namespace Quadatix.Classes
                 // must match the machine's settings.
                 ret.encerrante = double.Parse(abast.Bico.EncerranteLitro);
                 ret.hora = abast.DataHora.TimeOfDay.ToString();
-                ret.PU = (double) abast.ValorPorLitro;
-                ret.total_dinheiro = (double) abast.ValorAbastecido;
-                ret.total_litros = (double) abast.LitrosAbastecidos;
+                ret.PU = abast.ValorPorLitro;
+                ret.total_dinheiro = abast.ValorAbastecido;
+                ret.total_litros = abast.LitrosAbastecidos;
                 // These fields have no source in the controller reply and are filled with fixed
                 // values.
                 ret.checksum = true;
@@ -119,7 +119,7 @@ namespace Quadatix.Classes
                     {
                         // Nozzle numbers are padded to two digits, so nozzle 7 reports "07".
                         ret.Bico[i] = stBico.Numero.ToString().PadLeft(2, '0');
-                        ret.Volumne[i] = (Double)stBico.LitrosNaBomba;
+                        ret.Volumne[i] = stBico.LitrosNaBomba;
                     }
                 }
             }
@@ -556,7 +556,7 @@ namespace Quadatix.Classes
                         // type is retried. Once these pass, any mismatch in the four ID bytes
                         // returns false without another try.
                         if (check == checkRetorno && comando == "CR" && BytesRecebidos.Count > 12 &&
-                            Convert.ToChar(RetornoComunicacao[8]) == Arquivo)
+                            RetornoComunicacao[8] == Arquivo)
                         {
                             ret = true;
                             for (var i = 0; i < 4; i++)

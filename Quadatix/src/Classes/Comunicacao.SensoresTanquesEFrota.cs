@@ -42,7 +42,7 @@ namespace Quadatix.Classes
                 if (this.ComunicacaoConcentrador("TK", 1, true, true))
                 {
                     // The controller's checksum is the byte just before the trailing '>'.
-                    char sinalChk1 = System.Convert.ToChar(GetCheck((IList<byte>)BytesRecebidos));
+                    char sinalChk1 = System.Convert.ToChar(GetCheck(BytesRecebidos));
                     char sinalChk2 = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
                     string cmd = RetornoComunicacao.Substring(3, 2);
                     // The reply must echo the 'b' subcommand and the same sensor address.
@@ -64,11 +64,10 @@ namespace Quadatix.Classes
                             // give 300.
                             Tmp.SerialNumber = ((BytesRecebidos[index++] << 8) & 0xFF00);
                             Tmp.SerialNumber += (BytesRecebidos[index++] & 0xFF);
-                            var area = BytesRecebidos.ToArray();
                             // The name is a fixed 12-byte field starting at index 11, one Latin-1
                             // byte a character as SetEnvironmentSensorConfig writes it. NUL padding
                             // is removed before CleanString.
-                            Tmp.Name = CleanString(Encoding.GetEncoding("ISO-8859-1").GetString(area, index, 12).Replace("\0", ""));
+                            Tmp.Name = CleanString(Encoding.GetEncoding("ISO-8859-1").GetString(BytesRecebidos.ToArray(), index, 12).Replace("\0", ""));
                         }
                     }
                 }
@@ -131,15 +130,14 @@ namespace Quadatix.Classes
                 ByteArray[index++] = Convert.ToByte('>');
                 if (this.ComunicacaoConcentrador("SC", 1, true, true))
                 {
-                    char sinalChk1 = System.Convert.ToChar(GetCheck((IList<byte>)BytesRecebidos));
+                    char sinalChk1 = System.Convert.ToChar(GetCheck(BytesRecebidos));
                     char sinalChk2 = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
                     // Replies to set commands arrive as "SC". They carry the original command
                     // letters at positions 6-7 and a status character at position 8.
                     string cmd = RetornoComunicacao.Substring(6, 2);
                     if (sinalChk1 == sinalChk2 && cmd.Equals("TK"))
                     {
-                        char retorno = RetornoComunicacao[8];
-                        return GetStatusProcessamento(retorno.ToString());
+                        return GetStatusProcessamento(RetornoComunicacao[8].ToString());
                     }
                 }
                 return EStatusComando.ErroNoProcessamento;
@@ -177,13 +175,12 @@ namespace Quadatix.Classes
                 ByteArray[index++] = Convert.ToByte('>');
                 if (this.ComunicacaoConcentrador("SC", 1, true, true))
                 {
-                    char sinalChk1 = System.Convert.ToChar(GetCheck((IList<byte>)BytesRecebidos));
+                    char sinalChk1 = System.Convert.ToChar(GetCheck(BytesRecebidos));
                     char sinalChk2 = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
                     string cmd = RetornoComunicacao.Substring(6, 2);
                     if (sinalChk1 == sinalChk2 && cmd.Equals("TK"))
                     {
-                        char retorno = RetornoComunicacao[8];
-                        return GetStatusProcessamento(retorno.ToString());
+                        return GetStatusProcessamento(RetornoComunicacao[8].ToString());
                     }
                 }
                 return EStatusComando.ErroNoProcessamento;
@@ -219,7 +216,7 @@ namespace Quadatix.Classes
                 ByteArray[8] = Convert.ToByte('>');
                 if (this.ComunicacaoConcentrador("IM", 1, true, true))
                 {
-                    char sinalChk1 = System.Convert.ToChar(GetCheck((IList<byte>)BytesRecebidos));
+                    char sinalChk1 = System.Convert.ToChar(GetCheck(BytesRecebidos));
                     char sinalChk2 = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
                     string cmd = RetornoComunicacao.Substring(3, 2);
                     if (sinalChk1 == sinalChk2 && cmd.Equals("IM"))
@@ -267,7 +264,7 @@ namespace Quadatix.Classes
                 ByteArray[8] = Convert.ToByte('>');
                 if (this.ComunicacaoConcentrador("IM", 1, true, true))
                 {
-                    char sinalChk1 = System.Convert.ToChar(GetCheck((IList<byte>)BytesRecebidos));
+                    char sinalChk1 = System.Convert.ToChar(GetCheck(BytesRecebidos));
                     char sinalChk2 = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
                     string cmd = RetornoComunicacao.Substring(3, 2);
                     if (sinalChk1 == sinalChk2 && cmd.Equals("IM"))
@@ -276,7 +273,7 @@ namespace Quadatix.Classes
                         // every value is in the range 0..255.
                         for (int i = 0; i < 100; i++)
                         {
-                            lstBicosTanques.Add((int)System.Convert.ToInt16(BytesRecebidos[7 + i]));
+                            lstBicosTanques.Add(System.Convert.ToInt16(BytesRecebidos[7 + i]));
                         }
                     }
                 }
@@ -323,7 +320,7 @@ namespace Quadatix.Classes
                 if (this.ComunicacaoConcentrador("SC", 1, true, true))
                 {
 
-                    char sinalChk1 = System.Convert.ToChar(GetCheck((IList<byte>)BytesRecebidos));
+                    char sinalChk1 = System.Convert.ToChar(GetCheck(BytesRecebidos));
                     char sinalChk2 = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
                     string cmd = RetornoComunicacao.Substring(6, 2);
                     if (sinalChk1 == sinalChk2 && cmd.Equals("IM"))
@@ -374,7 +371,7 @@ namespace Quadatix.Classes
 
                     if (this.ComunicacaoConcentrador("TK", 1, true, true))
                     {
-                        char sinalChk1 = System.Convert.ToChar(GetCheck((IList<byte>)BytesRecebidos));
+                        char sinalChk1 = System.Convert.ToChar(GetCheck(BytesRecebidos));
                         char sinalChk2 = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
                         string cmd = RetornoComunicacao.Substring(3, 2);
                         if (sinalChk1 == sinalChk2 && cmd.Equals("TK"))
@@ -560,7 +557,7 @@ namespace Quadatix.Classes
 
                     if (this.ComunicacaoConcentrador("TK", 1, true, true))
                     {
-                        char sinalChk1 = System.Convert.ToChar(GetCheck((IList<byte>)BytesRecebidos));
+                        char sinalChk1 = System.Convert.ToChar(GetCheck(BytesRecebidos));
                         char sinalChk2 = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
                         string cmd = RetornoComunicacao.Substring(3, 2);
                         if (sinalChk1 == sinalChk2 && cmd.Equals("TK"))
@@ -660,7 +657,7 @@ namespace Quadatix.Classes
 
                     if (this.ComunicacaoConcentrador("IM", 1, true, true))
                     {
-                        char sinalChk1 = System.Convert.ToChar(GetCheck((IList<byte>)BytesRecebidos));
+                        char sinalChk1 = System.Convert.ToChar(GetCheck(BytesRecebidos));
                         char sinalChk2 = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
                         string cmd = RetornoComunicacao.Substring(3, 2);
                         // There is no length check, so a validated reply shorter than 21 bytes
@@ -735,13 +732,12 @@ namespace Quadatix.Classes
                 ByteArray[18] = Convert.ToByte('>');
                 if (this.ComunicacaoConcentrador("SC", 1, true, true))
                 {
-                    char sinalChk1 = System.Convert.ToChar(GetCheck((IList<byte>)BytesRecebidos));
+                    char sinalChk1 = System.Convert.ToChar(GetCheck(BytesRecebidos));
                     char sinalChk2 = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
                     string cmd = RetornoComunicacao.Substring(6, 2);
                     if (sinalChk1 == sinalChk2 && cmd.Equals("HF"))
                     {
-                        char retorno = RetornoComunicacao[8];
-                        return GetStatusProcessamento(retorno.ToString());
+                        return GetStatusProcessamento(RetornoComunicacao[8].ToString());
                     }
                 }
                 return EStatusComando.ErroNoProcessamento;
@@ -775,9 +771,7 @@ namespace Quadatix.Classes
                 ByteArray[5] = Convert.ToByte(4);
                 ByteArray[6] = Convert.ToByte(11);  // Comando Para enviar dados do servidor do Quadatix Frota
                 ByteArray[7] = Convert.ToByte(dadosFrota.TipoServico);
-                // The port goes through its text form. Text that long.Parse cannot read as an
-                // integer throws FormatException, and the catch rethrows it.
-                byte[] b = operacao.LongTo2BytesRepresentation(long.Parse(dadosFrota.PortaServico.ToString()));
+                byte[] b = operacao.LongTo2BytesRepresentation(dadosFrota.PortaServico);
                 ByteArray[8] = b[0];
                 ByteArray[9] = b[1];
                 ByteArray[10] = GetCheck(ByteArray);
@@ -785,13 +779,12 @@ namespace Quadatix.Classes
                 if (this.ComunicacaoConcentrador("SC", 1, true, true))
                 {
 
-                    char sinalChk1 = System.Convert.ToChar(GetCheck((IList<byte>)BytesRecebidos));
+                    char sinalChk1 = System.Convert.ToChar(GetCheck(BytesRecebidos));
                     char sinalChk2 = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
                     string cmd = RetornoComunicacao.Substring(6, 2);
                     if (sinalChk1 == sinalChk2 && cmd.Equals("HF"))
                     {
-                        char retorno = RetornoComunicacao[8];
-                        return GetStatusProcessamento(retorno.ToString());
+                        return GetStatusProcessamento(RetornoComunicacao[8].ToString());
                     }
                 }
                 return EStatusComando.ErroNoProcessamento;
@@ -829,7 +822,7 @@ namespace Quadatix.Classes
                 ByteArray[8] = Convert.ToByte('>');
                 if (this.ComunicacaoConcentrador("HF", 1, true, true))
                 {
-                    char sinalChk1 = System.Convert.ToChar(GetCheck((IList<byte>)BytesRecebidos));
+                    char sinalChk1 = System.Convert.ToChar(GetCheck(BytesRecebidos));
                     char sinalChk2 = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
                     string cmd = RetornoComunicacao.Substring(3, 2);
                     if (sinalChk1 == sinalChk2 && cmd.Equals("HF"))

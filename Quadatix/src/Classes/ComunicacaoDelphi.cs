@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using Quadatix.Enumeracoes;
 using Quadatix.Estruturas_de_Dados;
 using Quadatix.Interfaces;
@@ -582,7 +581,7 @@ namespace Quadatix.Classes
                     // The reply is accepted only if the checksum recomputed over the received
                     // bytes matches the second-to-last byte and characters 3-4 echo the "SS"
                     // command.
-                    var cStCheck = Convert.ToChar(GetCheck((IList<byte>)BytesRecebidos));
+                    var cStCheck = Convert.ToChar(GetCheck(BytesRecebidos));
                     var cStCheck2 = Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
                     var strStatus = RetornoComunicacao.Substring(3,2);
 
@@ -647,7 +646,7 @@ namespace Quadatix.Classes
                         else
                         {
                             bicos.Bico[i] = retGetStatusBico.Numero.ToString().PadLeft(2, '0');
-                            bicos.Litragem[i] = (double)retGetStatusBico.LitrosNaBomba;
+                            bicos.Litragem[i] = retGetStatusBico.LitrosNaBomba;
                         }
                     }
                 }
@@ -858,9 +857,9 @@ namespace Quadatix.Classes
                     retorno.data = abastecimento.DataHora.Date.ToString();
                     retorno.encerrante = double.Parse(abastecimento.Bico.EncerranteLitro);
                     retorno.hora = abastecimento.DataHora.TimeOfDay.ToString();
-                    retorno.PU = (double)abastecimento.ValorPorLitro;
-                    retorno.total_dinheiro = (double)abastecimento.ValorAbastecido;
-                    retorno.total_litros = (double)abastecimento.LitrosAbastecidos;
+                    retorno.PU = abastecimento.ValorPorLitro;
+                    retorno.total_dinheiro = abastecimento.ValorAbastecido;
+                    retorno.total_litros = abastecimento.LitrosAbastecidos;
                     // These flags and fields are fixed values and are not read from the record.
                     retorno.checksum = true;
                     retorno.integridade = true;
@@ -929,7 +928,7 @@ namespace Quadatix.Classes
                         else
                         {
                             bicos.Bico[i] = retGetStatusBico.Numero.ToString().PadLeft(2, '0');
-                            bicos.Volumne[i] = (double)retGetStatusBico.LitrosNaBomba;
+                            bicos.Volumne[i] = retGetStatusBico.LitrosNaBomba;
                         }
                     }
                 }
