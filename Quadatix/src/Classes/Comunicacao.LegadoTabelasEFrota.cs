@@ -17,14 +17,14 @@ namespace Quadatix.Classes
             // The year and month come from the local clock, and seconds are always "00". Only day,
             // hour and minute are taken from the caller. The result is 12 characters in
             // YYMMDDhhmmss order; dia 5, hora 9, minuto 7 end the string with "05090700".
-            var s = DateTime.Now.Year.ToString().Substring(2, 2);                     
-            s += DateTime.Now.Month.ToString().PadLeft(2, '0');
-            s += dia.ToString().PadLeft(2, '0');            
-            s += hora.ToString().PadLeft(2, '0');
-            s += minuto.ToString().PadLeft(2, '0');
-            s += "00";
+            var dataEHora = DateTime.Now.Year.ToString().Substring(2, 2);                     
+            dataEHora += DateTime.Now.Month.ToString().PadLeft(2, '0');
+            dataEHora += dia.ToString().PadLeft(2, '0');            
+            dataEHora += hora.ToString().PadLeft(2, '0');
+            dataEHora += minuto.ToString().PadLeft(2, '0');
+            dataEHora += "00";
 
-            var ret = SetRelogioConcentrador(s);
+            var ret = SetRelogioConcentrador(dataEHora);
             return ret == EStatusComando.ComandoProcessadoComSucesso;
         }
 

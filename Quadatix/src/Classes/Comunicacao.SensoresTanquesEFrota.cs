@@ -17,7 +17,7 @@ namespace Quadatix.Classes
         /// </summary>
         public EnvironmentSensor GetEnvironmentSensorConfig(int SensorAddr)
         {
-            EnvironmentSensor Tmp = new EnvironmentSensor();
+            EnvironmentSensor sensor = new EnvironmentSensor();
             try
             {
                 int index = 0;
@@ -42,32 +42,32 @@ namespace Quadatix.Classes
                 if (this.ComunicacaoConcentrador("TK", 1, true, true))
                 {
                     // The controller's checksum is the byte just before the trailing '>'.
-                    char sinalChk1 = System.Convert.ToChar(GetCheck(BytesRecebidos));
-                    char sinalChk2 = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
+                    char checkCalculadoDoRetorno = System.Convert.ToChar(GetCheck(BytesRecebidos));
+                    char checkRetornadoDoConcentrador = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
                     string cmd = RetornoComunicacao.Substring(3, 2);
                     // The reply must echo the 'b' subcommand and the same sensor address.
-                    // Otherwise Tmp keeps its defaults.
-                    if (sinalChk1 == sinalChk2 && cmd.Equals("TK") && BytesRecebidos[6] == 'b' && BytesRecebidos[7] == SensorAddr)
+                    // Otherwise sensor keeps its defaults.
+                    if (checkCalculadoDoRetorno == checkRetornadoDoConcentrador && cmd.Equals("TK") && BytesRecebidos[6] == 'b' && BytesRecebidos[7] == SensorAddr)
                     {
                         index = 7;
                         // An 'N' right after the address is read as "no record": only Addr is set,
                         // to 0, and the other fields keep their defaults.
                         if (BytesRecebidos[8] == 'N')
                         {
-                            Tmp.Addr = 0;
+                            sensor.Addr = 0;
                         }
                         else
                         {
-                            Tmp.Addr = BytesRecebidos[index++];
-                            Tmp.Canal = BytesRecebidos[index++];
+                            sensor.Addr = BytesRecebidos[index++];
+                            sensor.Canal = BytesRecebidos[index++];
                             // The serial number is 16-bit big-endian. For example, bytes 0x01 0x2C
                             // give 300.
-                            Tmp.SerialNumber = ((BytesRecebidos[index++] << 8) & 0xFF00);
-                            Tmp.SerialNumber += (BytesRecebidos[index++] & 0xFF);
+                            sensor.SerialNumber = ((BytesRecebidos[index++] << 8) & 0xFF00);
+                            sensor.SerialNumber += (BytesRecebidos[index++] & 0xFF);
                             // The name is a fixed 12-byte field starting at index 11, one Latin-1
                             // byte a character as SetEnvironmentSensorConfig writes it. NUL padding
                             // is removed before CleanString.
-                            Tmp.Name = CleanString(Encoding.GetEncoding("ISO-8859-1").GetString(BytesRecebidos.ToArray(), index, 12).Replace("\0", ""));
+                            sensor.Name = CleanString(Encoding.GetEncoding("ISO-8859-1").GetString(BytesRecebidos.ToArray(), index, 12).Replace("\0", ""));
                         }
                     }
                 }
@@ -88,7 +88,7 @@ namespace Quadatix.Classes
                 // inner exception.
                 throw new Exception(mensagemErro);
             }
-            return Tmp;
+            return sensor;
         }
         /// <summary>
         /// Writes one environment sensor's settings and returns the status character that the
@@ -130,12 +130,12 @@ namespace Quadatix.Classes
                 ByteArray[index++] = Convert.ToByte('>');
                 if (this.ComunicacaoConcentrador("SC", 1, true, true))
                 {
-                    char sinalChk1 = System.Convert.ToChar(GetCheck(BytesRecebidos));
-                    char sinalChk2 = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
+                    char checkCalculadoDoRetorno = System.Convert.ToChar(GetCheck(BytesRecebidos));
+                    char checkRetornadoDoConcentrador = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
                     // Replies to set commands arrive as "SC". They carry the original command
                     // letters at positions 6-7 and a status character at position 8.
                     string cmd = RetornoComunicacao.Substring(6, 2);
-                    if (sinalChk1 == sinalChk2 && cmd.Equals("TK"))
+                    if (checkCalculadoDoRetorno == checkRetornadoDoConcentrador && cmd.Equals("TK"))
                     {
                         return GetStatusProcessamento(RetornoComunicacao[8].ToString());
                     }
@@ -175,10 +175,10 @@ namespace Quadatix.Classes
                 ByteArray[index++] = Convert.ToByte('>');
                 if (this.ComunicacaoConcentrador("SC", 1, true, true))
                 {
-                    char sinalChk1 = System.Convert.ToChar(GetCheck(BytesRecebidos));
-                    char sinalChk2 = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
+                    char checkCalculadoDoRetorno = System.Convert.ToChar(GetCheck(BytesRecebidos));
+                    char checkRetornadoDoConcentrador = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
                     string cmd = RetornoComunicacao.Substring(6, 2);
-                    if (sinalChk1 == sinalChk2 && cmd.Equals("TK"))
+                    if (checkCalculadoDoRetorno == checkRetornadoDoConcentrador && cmd.Equals("TK"))
                     {
                         return GetStatusProcessamento(RetornoComunicacao[8].ToString());
                     }
@@ -216,10 +216,10 @@ namespace Quadatix.Classes
                 ByteArray[8] = Convert.ToByte('>');
                 if (this.ComunicacaoConcentrador("IM", 1, true, true))
                 {
-                    char sinalChk1 = System.Convert.ToChar(GetCheck(BytesRecebidos));
-                    char sinalChk2 = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
+                    char checkCalculadoDoRetorno = System.Convert.ToChar(GetCheck(BytesRecebidos));
+                    char checkRetornadoDoConcentrador = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
                     string cmd = RetornoComunicacao.Substring(3, 2);
-                    if (sinalChk1 == sinalChk2 && cmd.Equals("IM"))
+                    if (checkCalculadoDoRetorno == checkRetornadoDoConcentrador && cmd.Equals("IM"))
                     {
                         // Only an 'O' at position 7 counts as success. Any other character, a bad
                         // checksum or a failed exchange all return ErroNoProcessamento.
@@ -264,10 +264,10 @@ namespace Quadatix.Classes
                 ByteArray[8] = Convert.ToByte('>');
                 if (this.ComunicacaoConcentrador("IM", 1, true, true))
                 {
-                    char sinalChk1 = System.Convert.ToChar(GetCheck(BytesRecebidos));
-                    char sinalChk2 = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
+                    char checkCalculadoDoRetorno = System.Convert.ToChar(GetCheck(BytesRecebidos));
+                    char checkRetornadoDoConcentrador = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
                     string cmd = RetornoComunicacao.Substring(3, 2);
-                    if (sinalChk1 == sinalChk2 && cmd.Equals("IM"))
+                    if (checkCalculadoDoRetorno == checkRetornadoDoConcentrador && cmd.Equals("IM"))
                     {
                         // The table is always 100 entries, one byte each, starting at index 7, so
                         // every value is in the range 0..255.
@@ -320,10 +320,10 @@ namespace Quadatix.Classes
                 if (this.ComunicacaoConcentrador("SC", 1, true, true))
                 {
 
-                    char sinalChk1 = System.Convert.ToChar(GetCheck(BytesRecebidos));
-                    char sinalChk2 = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
+                    char checkCalculadoDoRetorno = System.Convert.ToChar(GetCheck(BytesRecebidos));
+                    char checkRetornadoDoConcentrador = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
                     string cmd = RetornoComunicacao.Substring(6, 2);
-                    if (sinalChk1 == sinalChk2 && cmd.Equals("IM"))
+                    if (checkCalculadoDoRetorno == checkRetornadoDoConcentrador && cmd.Equals("IM"))
                     {
                         return GetStatusProcessamento(RetornoComunicacao[8].ToString());
                     }
@@ -371,10 +371,10 @@ namespace Quadatix.Classes
 
                     if (this.ComunicacaoConcentrador("TK", 1, true, true))
                     {
-                        char sinalChk1 = System.Convert.ToChar(GetCheck(BytesRecebidos));
-                        char sinalChk2 = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
+                        char checkCalculadoDoRetorno = System.Convert.ToChar(GetCheck(BytesRecebidos));
+                        char checkRetornadoDoConcentrador = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
                         string cmd = RetornoComunicacao.Substring(3, 2);
-                        if (sinalChk1 == sinalChk2 && cmd.Equals("TK"))
+                        if (checkCalculadoDoRetorno == checkRetornadoDoConcentrador && cmd.Equals("TK"))
                         {
                             // Record layout from index 7: tank (1 byte), start date/time (6 BCD
                             // bytes), end date/time (6 BCD bytes), delivered, initial and final
@@ -534,8 +534,8 @@ namespace Quadatix.Classes
             //combustivel milimetros
             //agua milimetros
             //temperatura combustivel
-            SMedidor Tmp = new SMedidor();
-            Tmp.ErroLeitura = true;
+            SMedidor medidor = new SMedidor();
+            medidor.ErroLeitura = true;
             try
             {
                 ByteArray = new byte[10];
@@ -557,10 +557,10 @@ namespace Quadatix.Classes
 
                     if (this.ComunicacaoConcentrador("TK", 1, true, true))
                     {
-                        char sinalChk1 = System.Convert.ToChar(GetCheck(BytesRecebidos));
-                        char sinalChk2 = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
+                        char checkCalculadoDoRetorno = System.Convert.ToChar(GetCheck(BytesRecebidos));
+                        char checkRetornadoDoConcentrador = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
                         string cmd = RetornoComunicacao.Substring(3, 2);
-                        if (sinalChk1 == sinalChk2 && cmd.Equals("TK"))
+                        if (checkCalculadoDoRetorno == checkRetornadoDoConcentrador && cmd.Equals("TK"))
                         {
                             // Full reply from index 7: tank (1), litres (4, big-endian), fuel mm
                             // (2), water mm (2) and temperature (2, tenths). All of these are high
@@ -568,22 +568,22 @@ namespace Quadatix.Classes
                             if (BytesRecebidos.Count > 11)
                             {
                                 int index = 7;
-                                Tmp.NumeroTanque = BytesRecebidos[index++];
-                                Tmp.CombustivelLitros = (int)((BytesRecebidos[index++] << 24) & 0xFF000000);
-                                Tmp.CombustivelLitros += ((BytesRecebidos[index++] << 16) & 0x00FF0000);
-                                Tmp.CombustivelLitros += ((BytesRecebidos[index++] << 8) & 0x0000FF00);
-                                Tmp.CombustivelLitros += (BytesRecebidos[index++] & 0x000000FF);
-                                Tmp.CombustivelMilimetros = ((BytesRecebidos[index++] * 256) + BytesRecebidos[index++]);
-                                Tmp.AguaMilimetros = ((BytesRecebidos[index++] * 256) + BytesRecebidos[index++]);
+                                medidor.NumeroTanque = BytesRecebidos[index++];
+                                medidor.CombustivelLitros = (int)((BytesRecebidos[index++] << 24) & 0xFF000000);
+                                medidor.CombustivelLitros += ((BytesRecebidos[index++] << 16) & 0x00FF0000);
+                                medidor.CombustivelLitros += ((BytesRecebidos[index++] << 8) & 0x0000FF00);
+                                medidor.CombustivelLitros += (BytesRecebidos[index++] & 0x000000FF);
+                                medidor.CombustivelMilimetros = ((BytesRecebidos[index++] * 256) + BytesRecebidos[index++]);
+                                medidor.AguaMilimetros = ((BytesRecebidos[index++] * 256) + BytesRecebidos[index++]);
                                 // For example, 0x01 0x04 gives 260, which becomes 26.0 degrees.
                                 // 65535 is kept as is, as in GetDescarga.
                                 int temp = ((BytesRecebidos[index++] * 256) + BytesRecebidos[index++]);
                                 if (temp < 65535)
-                                    Tmp.CombustivelTemperatura = ((double)temp / 10);
+                                    medidor.CombustivelTemperatura = ((double)temp / 10);
                                 else
-                                    Tmp.CombustivelTemperatura = temp;
-                                Tmp.TanqueAtivo = true;
-                                Tmp.ErroLeitura = false;
+                                    medidor.CombustivelTemperatura = temp;
+                                medidor.TanqueAtivo = true;
+                                medidor.ErroLeitura = false;
                             }
                             else
                             {
@@ -593,24 +593,24 @@ namespace Quadatix.Classes
                                 // and NumeroTanque 0.
                                 if (BytesRecebidos[7] == 'V')
                                 {
-                                    Tmp.NumeroTanque = numero_tanque;
-                                    Tmp.SemComunicacao = true;
-                                    Tmp.ErroLeitura = false;
+                                    medidor.NumeroTanque = numero_tanque;
+                                    medidor.SemComunicacao = true;
+                                    medidor.ErroLeitura = false;
                                 }
                                 else if (BytesRecebidos[7] == 'T')
                                 {
-                                    Tmp.NumeroTanque = numero_tanque;
-                                    Tmp.SemTabela = true;
-                                    Tmp.ErroLeitura = false;
+                                    medidor.NumeroTanque = numero_tanque;
+                                    medidor.SemTabela = true;
+                                    medidor.ErroLeitura = false;
                                 }
                                 else if (BytesRecebidos[7] == 'I')
                                 {
-                                    Tmp.NumeroTanque = numero_tanque;
-                                    Tmp.TanqueAtivo = false;
-                                    Tmp.ErroLeitura = false;
+                                    medidor.NumeroTanque = numero_tanque;
+                                    medidor.TanqueAtivo = false;
+                                    medidor.ErroLeitura = false;
                                 }
                                 else
-                                    Tmp.NumeroTanque = 0;
+                                    medidor.NumeroTanque = 0;
                             }
                             break;
                         }
@@ -627,7 +627,7 @@ namespace Quadatix.Classes
 
                 throw new Exception(mensagemErro);
             }
-            return Tmp;
+            return medidor;
         }
         /// <summary>
         /// Reads one meter. The meter number is stored in NumeroTanque, and at most two attempts
@@ -635,8 +635,8 @@ namespace Quadatix.Classes
         /// </summary>
         public SMedidor GetStatusMedidor(int NumeroMedidor)
         {
-            SMedidor Tmp = new SMedidor();
-            Tmp.ErroLeitura = true;
+            SMedidor medidor = new SMedidor();
+            medidor.ErroLeitura = true;
             try
             {
                 ByteArray = new byte[10];
@@ -657,31 +657,31 @@ namespace Quadatix.Classes
 
                     if (this.ComunicacaoConcentrador("IM", 1, true, true))
                     {
-                        char sinalChk1 = System.Convert.ToChar(GetCheck(BytesRecebidos));
-                        char sinalChk2 = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
+                        char checkCalculadoDoRetorno = System.Convert.ToChar(GetCheck(BytesRecebidos));
+                        char checkRetornadoDoConcentrador = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
                         string cmd = RetornoComunicacao.Substring(3, 2);
                         // There is no length check, so a validated reply shorter than 21 bytes
                         // throws, and the throw is reported through the catch below.
-                        if (sinalChk1 == sinalChk2 && cmd.Equals("IM"))
+                        if (checkCalculadoDoRetorno == checkRetornadoDoConcentrador && cmd.Equals("IM"))
                         {
-                            Tmp.NumeroTanque = NumeroMedidor;
+                            medidor.NumeroTanque = NumeroMedidor;
                             // Fields here are 16-bit little-endian, low byte first. For example,
                             // bytes 0x10 0x27 give 10000, and every value tops out at 65535.
-                            Tmp.TotalLitros = ((BytesRecebidos[8] * 256) + BytesRecebidos[7]);
-                            Tmp.CombustivelLitros = ((BytesRecebidos[10] * 256) + BytesRecebidos[9]);
-                            Tmp.CombustivelMilimetros = ((BytesRecebidos[12] * 256) + BytesRecebidos[11]);
-                            Tmp.AguaLitros = ((BytesRecebidos[14] * 256) + BytesRecebidos[13]);
-                            Tmp.AguaMilimetros = ((BytesRecebidos[16] * 256) + BytesRecebidos[15]);
-                            Tmp.EspacoLivre = ((BytesRecebidos[18] * 256) + BytesRecebidos[17]);
+                            medidor.TotalLitros = ((BytesRecebidos[8] * 256) + BytesRecebidos[7]);
+                            medidor.CombustivelLitros = ((BytesRecebidos[10] * 256) + BytesRecebidos[9]);
+                            medidor.CombustivelMilimetros = ((BytesRecebidos[12] * 256) + BytesRecebidos[11]);
+                            medidor.AguaLitros = ((BytesRecebidos[14] * 256) + BytesRecebidos[13]);
+                            medidor.AguaMilimetros = ((BytesRecebidos[16] * 256) + BytesRecebidos[15]);
+                            medidor.EspacoLivre = ((BytesRecebidos[18] * 256) + BytesRecebidos[17]);
                             // The temperature uses the same tenths scale and the same 65535
                             // pass-through as GetStatusTank.
                             int temp = ((BytesRecebidos[20] * 256) + BytesRecebidos[19]);
                             if (temp < 65535)
-                                Tmp.CombustivelTemperatura = ((double)temp / 10);
+                                medidor.CombustivelTemperatura = ((double)temp / 10);
                             else
-                                Tmp.CombustivelTemperatura = temp;
+                                medidor.CombustivelTemperatura = temp;
 
-                            Tmp.ErroLeitura = false;
+                            medidor.ErroLeitura = false;
                             break;
                         }
                     }
@@ -697,7 +697,7 @@ namespace Quadatix.Classes
 
                 throw new Exception(mensagemErro);
             }
-            return Tmp;
+            return medidor;
         }
         /// <summary>
         /// Sends the ten fleet-control settings as one byte each. The order must match the order in
@@ -732,10 +732,10 @@ namespace Quadatix.Classes
                 ByteArray[18] = Convert.ToByte('>');
                 if (this.ComunicacaoConcentrador("SC", 1, true, true))
                 {
-                    char sinalChk1 = System.Convert.ToChar(GetCheck(BytesRecebidos));
-                    char sinalChk2 = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
+                    char checkCalculadoDoRetorno = System.Convert.ToChar(GetCheck(BytesRecebidos));
+                    char checkRetornadoDoConcentrador = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
                     string cmd = RetornoComunicacao.Substring(6, 2);
-                    if (sinalChk1 == sinalChk2 && cmd.Equals("HF"))
+                    if (checkCalculadoDoRetorno == checkRetornadoDoConcentrador && cmd.Equals("HF"))
                     {
                         return GetStatusProcessamento(RetornoComunicacao[8].ToString());
                     }
@@ -779,10 +779,10 @@ namespace Quadatix.Classes
                 if (this.ComunicacaoConcentrador("SC", 1, true, true))
                 {
 
-                    char sinalChk1 = System.Convert.ToChar(GetCheck(BytesRecebidos));
-                    char sinalChk2 = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
+                    char checkCalculadoDoRetorno = System.Convert.ToChar(GetCheck(BytesRecebidos));
+                    char checkRetornadoDoConcentrador = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
                     string cmd = RetornoComunicacao.Substring(6, 2);
-                    if (sinalChk1 == sinalChk2 && cmd.Equals("HF"))
+                    if (checkCalculadoDoRetorno == checkRetornadoDoConcentrador && cmd.Equals("HF"))
                     {
                         return GetStatusProcessamento(RetornoComunicacao[8].ToString());
                     }
@@ -822,10 +822,10 @@ namespace Quadatix.Classes
                 ByteArray[8] = Convert.ToByte('>');
                 if (this.ComunicacaoConcentrador("HF", 1, true, true))
                 {
-                    char sinalChk1 = System.Convert.ToChar(GetCheck(BytesRecebidos));
-                    char sinalChk2 = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
+                    char checkCalculadoDoRetorno = System.Convert.ToChar(GetCheck(BytesRecebidos));
+                    char checkRetornadoDoConcentrador = System.Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
                     string cmd = RetornoComunicacao.Substring(3, 2);
-                    if (sinalChk1 == sinalChk2 && cmd.Equals("HF"))
+                    if (checkCalculadoDoRetorno == checkRetornadoDoConcentrador && cmd.Equals("HF"))
                     {
                         // Index 6 must echo read subcommand 10; the write in SetQuadatixFrota2
                         // uses 9. A reply for any other subcommand is not decoded.

@@ -452,27 +452,27 @@ namespace Quadatix.Classes
                         arquivo.Add(string.Format("{0:dd/MM/yyyy HH:mm:ss}", data));
 
                         // quantidade de placas de leitura
-                        string qtdebicos = Convert.ToByte(RetornoComunicacao[12]).ToString();
-                        arquivo.Add(qtdebicos);
+                        string campo = Convert.ToByte(RetornoComunicacao[12]).ToString();
+                        arquivo.Add(campo);
 
-                        qtdebicos = Convert.ToByte(RetornoComunicacao[13]).ToString();
-                        arquivo.Add(qtdebicos);
+                        campo = Convert.ToByte(RetornoComunicacao[13]).ToString();
+                        arquivo.Add(campo);
 
                         // status de cada bico (S/N)
-                        qtdebicos = RetornoComunicacao.Substring(14, 100);
-                        arquivo.Add(qtdebicos);
+                        campo = RetornoComunicacao.Substring(14, 100);
+                        arquivo.Add(campo);
 
                         // conta abastecimento de cada bico 
-                        qtdebicos = "";
+                        campo = "";
                         for (int a = 1; a <= 100; a++)
                         {
                             // Counts are read from bytes 114 to 213 and written as hex without
                             // padding, so 0x0A gives "A" and 0x1F gives "1F". The string therefore
                             // has no fixed width per nozzle.
-                            qtdebicos += string.Format("{0:X}", BytesRecebidos[113 + a]);
+                            campo += string.Format("{0:X}", BytesRecebidos[113 + a]);
                         }
 
-                        arquivo.Add(qtdebicos);
+                        arquivo.Add(campo);
                     }
                 }
                 // Empty when no reply is accepted; otherwise it holds five entries in the order
@@ -681,29 +681,29 @@ namespace Quadatix.Classes
                                     else if (RetornoComunicacao[6].Equals('e')) throw new Exception("Erro na leitura.");
                                     break;
                                 case 7:
-                                    var Bico = new Bico
+                                    var bico = new Bico
                                     {
                                         Numero = Convert.ToInt32(string.Format("{0:X}", Convert.ToInt32(RetornoComunicacao[6])), 16),
                                     };
 
                                     // A record for a different nozzle is ignored, and the request
                                     // is sent again within the three attempts.
-                                    if (Bico.Numero == numeroBico)
+                                    if (bico.Numero == numeroBico)
                                     {
                                         string valor = string.Format("{0:00}{1:00}{2:00}{3:00}", operacao.BCDToInt(Convert.ToByte(RetornoComunicacao[7])), operacao.BCDToInt(Convert.ToByte(RetornoComunicacao[8])), operacao.BCDToInt(Convert.ToByte(RetornoComunicacao[9])), operacao.BCDToInt(Convert.ToByte(RetornoComunicacao[10])));
-                                        Bico.VirgulaPU = Convert.ToInt32(RetornoComunicacao[11]);
+                                        bico.VirgulaPU = Convert.ToInt32(RetornoComunicacao[11]);
                                         // The price comes back as eight BCD digits, with the
                                         // number of decimal places in byte 11. With bytes 00 00 45
                                         // 99 and 3 places, "00004599" becomes "00004,599".
                                         // double.Parse reads that as 4.599 only under a culture
                                         // whose decimal separator is a comma.
-                                        valor = string.Format("{0},{1}", valor.Substring(0, valor.Length - Bico.VirgulaPU), valor.Substring(valor.Length - Bico.VirgulaPU));
-                                        Bico.ValorPorLitro = double.Parse(valor);
+                                        valor = string.Format("{0},{1}", valor.Substring(0, valor.Length - bico.VirgulaPU), valor.Substring(valor.Length - bico.VirgulaPU));
+                                        bico.ValorPorLitro = double.Parse(valor);
 
                                         // The level echoed in byte 12 must match the level
                                         // requested. A mismatch throws instead of retrying.
                                         if (Convert.ToInt32(Convert.ToByte(RetornoComunicacao[12])) == Nivel)
-                                            return Bico;
+                                            return bico;
                                         else
                                             throw new Exception("Erro na leitura.");
                                     }

@@ -398,7 +398,7 @@ namespace Quadatix.Classes
         
         public stPPl LeStructPPL(string bico)
         {
-            var bicoPrecoComBico = new Bico();
+            var bicoComPreco = new Bico();
             var retorno = new stPPl();
 
             try
@@ -407,9 +407,9 @@ namespace Quadatix.Classes
                 // A nozzle that is not a number returns the struct with Bico and PPL unset.
                 if (validar.ValidaNumero(bico))
                 {
-                    bicoPrecoComBico = GetPrecoDoBico(int.Parse(bico));
+                    bicoComPreco = GetPrecoDoBico(int.Parse(bico));
                     retorno.Bico = bico;
-                    retorno.PPL = bicoPrecoComBico.ValorPorLitro.ToString();                   
+                    retorno.PPL = bicoComPreco.ValorPorLitro.ToString();                   
                 }
 
                 return retorno;
@@ -559,7 +559,7 @@ namespace Quadatix.Classes
 
         public string LeStatusTodosBicos()
         {
-            var iRetGetStatusCon = "";
+            var statusDosBicos = "";
 
             try
             {
@@ -581,21 +581,21 @@ namespace Quadatix.Classes
                     // The reply is accepted only if the checksum recomputed over the received
                     // bytes matches the second-to-last byte and characters 3-4 echo the "SS"
                     // command.
-                    var cStCheck = Convert.ToChar(GetCheck(BytesRecebidos));
-                    var cStCheck2 = Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
-                    var strStatus = RetornoComunicacao.Substring(3,2);
+                    var checkCalculadoDoRetorno = Convert.ToChar(GetCheck(BytesRecebidos));
+                    var checkRetornadoDoConcentrador = Convert.ToChar(BytesRecebidos[BytesRecebidos.Count - 2]);
+                    var comando = RetornoComunicacao.Substring(3,2);
 
-                    if (cStCheck == cStCheck2 && strStatus.Equals("SS"))
+                    if (checkCalculadoDoRetorno == checkRetornadoDoConcentrador && comando.Equals("SS"))
                     {
                         // Characters 6 to 105 hold one status character per nozzle, 100 in all.
                         // Without a valid reply the method returns an empty string rather than
                         // throwing.
-                        iRetGetStatusCon = RetornoComunicacao.Substring(6, 100);
+                        statusDosBicos = RetornoComunicacao.Substring(6, 100);
                     }
                 }
 
                 
-               return iRetGetStatusCon;
+               return statusDosBicos;
             }
             catch (Exception ex)
             {

@@ -27,7 +27,7 @@ namespace Quadatix.Classes
         #region Atributos
         private int intAddr;
         private bool bEnabled;
-        private int eFuelType;
+        private int intFuelType;
         private int intCapacity;
         private ETankTypes eTankTypes;
         private int intDiameter;
@@ -62,8 +62,8 @@ namespace Quadatix.Classes
 
         public int FuelType
         {
-            get { return eFuelType; }
-            set { eFuelType = value; }
+            get { return intFuelType; }
+            set { intFuelType = value; }
         }
 
         public int Capacity
