@@ -6,7 +6,6 @@ namespace PellaRia
     using System.ComponentModel;
     using System.Drawing;
     using System.Reflection;
-    using System.Threading;
     using System.Windows.Forms;
 
     /// <summary>
@@ -24,15 +23,15 @@ namespace PellaRia
         private IContainer components;
         private System.Windows.Forms.Timer PoolRelogio;
         private TabControl tabControl1;
-        private TabPage tabPage1;
-        private GroupBox groupBox3;
+        private TabPage tabComunicacao;
+        private GroupBox grbPoolRelogio;
         private TextBox txtPoolRelogio;
         private ToolStrip toolStrip1;
         private ToolStripButton tsbStart;
         private ToolStripButton tsbPause;
         private ToolStripButton tsbRefresh;
         private ToolStripButton tsbSetRelogio;
-        private GroupBox groupBox2;
+        private GroupBox grbFirmware;
         private TextBox txtCaminhoFirmware;
         private Button btnExecuteFirmware;
         private Label lblCaminhoFirmware;
@@ -40,7 +39,7 @@ namespace PellaRia
         private Button btnStartFirmware;
         private Button btnEnviarFirmware;
         private GroupBox grbComunicacao;
-        private GroupBox groupBox1;
+        private GroupBox grbTCPIP;
         private CheckBox chbDHCP;
         private TextBox txtGateway;
         private Label lblGateway;
@@ -63,19 +62,19 @@ namespace PellaRia
         private Button btnConectarSerial;
         private TextBox txtPorta;
         private Label lblPorta;
-        private TabPage tabPage2;
-        private GroupBox groupBox7;
-        private GroupBox groupBox6;
-        private GroupBox groupBox5;
-        private GroupBox groupBox4;
-        private Button button3;
-        private Button button4;
+        private TabPage tabOutrosTestes;
+        private GroupBox grbBicos;
+        private GroupBox grbConfiguracoes;
+        private GroupBox grbAbastecimentos;
+        private GroupBox grbStatus;
+        private Button btnStatusBico1;
+        private Button btnConfigSMTP;
         private Button btnAbsPAF;
-        private Button button1;
-        private Button button5;
+        private Button btnTestarComunicacao;
+        private Button btnVersaoHardware;
         private Button btPreset;
-        private Button button6;
-        private Button button7;
+        private Button btnStatusTodosBicos;
+        private Button btnStatusBico2;
 
         public Home()
         {
@@ -104,15 +103,15 @@ namespace PellaRia
             this.components = new System.ComponentModel.Container();
             this.PoolRelogio = new System.Windows.Forms.Timer(this.components);
             this.tabControl1 = new System.Windows.Forms.TabControl();
-            this.tabPage1 = new System.Windows.Forms.TabPage();
-            this.groupBox3 = new System.Windows.Forms.GroupBox();
+            this.tabComunicacao = new System.Windows.Forms.TabPage();
+            this.grbPoolRelogio = new System.Windows.Forms.GroupBox();
             this.txtPoolRelogio = new System.Windows.Forms.TextBox();
             this.toolStrip1 = new System.Windows.Forms.ToolStrip();
             this.tsbStart = new System.Windows.Forms.ToolStripButton();
             this.tsbPause = new System.Windows.Forms.ToolStripButton();
             this.tsbRefresh = new System.Windows.Forms.ToolStripButton();
             this.tsbSetRelogio = new System.Windows.Forms.ToolStripButton();
-            this.groupBox2 = new System.Windows.Forms.GroupBox();
+            this.grbFirmware = new System.Windows.Forms.GroupBox();
             this.txtCaminhoFirmware = new System.Windows.Forms.TextBox();
             this.btnExecuteFirmware = new System.Windows.Forms.Button();
             this.lblCaminhoFirmware = new System.Windows.Forms.Label();
@@ -120,7 +119,7 @@ namespace PellaRia
             this.btnStartFirmware = new System.Windows.Forms.Button();
             this.btnEnviarFirmware = new System.Windows.Forms.Button();
             this.grbComunicacao = new System.Windows.Forms.GroupBox();
-            this.groupBox1 = new System.Windows.Forms.GroupBox();
+            this.grbTCPIP = new System.Windows.Forms.GroupBox();
             this.chbDHCP = new System.Windows.Forms.CheckBox();
             this.txtGateway = new System.Windows.Forms.TextBox();
             this.lblGateway = new System.Windows.Forms.Label();
@@ -143,60 +142,60 @@ namespace PellaRia
             this.btnConectarSerial = new System.Windows.Forms.Button();
             this.txtPorta = new System.Windows.Forms.TextBox();
             this.lblPorta = new System.Windows.Forms.Label();
-            this.tabPage2 = new System.Windows.Forms.TabPage();
-            this.groupBox7 = new System.Windows.Forms.GroupBox();
-            this.button7 = new System.Windows.Forms.Button();
-            this.button6 = new System.Windows.Forms.Button();
+            this.tabOutrosTestes = new System.Windows.Forms.TabPage();
+            this.grbBicos = new System.Windows.Forms.GroupBox();
+            this.btnStatusBico2 = new System.Windows.Forms.Button();
+            this.btnStatusTodosBicos = new System.Windows.Forms.Button();
             this.btPreset = new System.Windows.Forms.Button();
-            this.button3 = new System.Windows.Forms.Button();
-            this.groupBox6 = new System.Windows.Forms.GroupBox();
-            this.button4 = new System.Windows.Forms.Button();
-            this.groupBox5 = new System.Windows.Forms.GroupBox();
+            this.btnStatusBico1 = new System.Windows.Forms.Button();
+            this.grbConfiguracoes = new System.Windows.Forms.GroupBox();
+            this.btnConfigSMTP = new System.Windows.Forms.Button();
+            this.grbAbastecimentos = new System.Windows.Forms.GroupBox();
             this.btnAbsPAF = new System.Windows.Forms.Button();
-            this.groupBox4 = new System.Windows.Forms.GroupBox();
-            this.button5 = new System.Windows.Forms.Button();
-            this.button1 = new System.Windows.Forms.Button();
+            this.grbStatus = new System.Windows.Forms.GroupBox();
+            this.btnVersaoHardware = new System.Windows.Forms.Button();
+            this.btnTestarComunicacao = new System.Windows.Forms.Button();
             this.tabControl1.SuspendLayout();
-            this.tabPage1.SuspendLayout();
-            this.groupBox3.SuspendLayout();
+            this.tabComunicacao.SuspendLayout();
+            this.grbPoolRelogio.SuspendLayout();
             this.toolStrip1.SuspendLayout();
-            this.groupBox2.SuspendLayout();
+            this.grbFirmware.SuspendLayout();
             this.grbComunicacao.SuspendLayout();
-            this.groupBox1.SuspendLayout();
+            this.grbTCPIP.SuspendLayout();
             this.grbUSB.SuspendLayout();
             this.grbSerial.SuspendLayout();
-            this.tabPage2.SuspendLayout();
-            this.groupBox7.SuspendLayout();
-            this.groupBox6.SuspendLayout();
-            this.groupBox5.SuspendLayout();
-            this.groupBox4.SuspendLayout();
+            this.tabOutrosTestes.SuspendLayout();
+            this.grbBicos.SuspendLayout();
+            this.grbConfiguracoes.SuspendLayout();
+            this.grbAbastecimentos.SuspendLayout();
+            this.grbStatus.SuspendLayout();
             base.SuspendLayout();
             this.PoolRelogio.Tick += new EventHandler(this.timer_Tick);
-            this.tabControl1.Controls.Add(this.tabPage1);
-            this.tabControl1.Controls.Add(this.tabPage2);
+            this.tabControl1.Controls.Add(this.tabComunicacao);
+            this.tabControl1.Controls.Add(this.tabOutrosTestes);
             this.tabControl1.Location = new System.Drawing.Point(12, 12);
             this.tabControl1.Name = "tabControl1";
             this.tabControl1.SelectedIndex = 0;
             this.tabControl1.Size = new System.Drawing.Size(0x217, 0x1ae);
             this.tabControl1.TabIndex = 7;
-            this.tabPage1.Controls.Add(this.groupBox3);
-            this.tabPage1.Controls.Add(this.groupBox2);
-            this.tabPage1.Controls.Add(this.grbComunicacao);
-            this.tabPage1.Location = new System.Drawing.Point(4, 0x16);
-            this.tabPage1.Name = "tabPage1";
-            this.tabPage1.Padding = new System.Windows.Forms.Padding(3);
-            this.tabPage1.Size = new System.Drawing.Size(0x20f, 0x194);
-            this.tabPage1.TabIndex = 0;
-            this.tabPage1.Text = "Comunicação";
-            this.tabPage1.UseVisualStyleBackColor = true;
-            this.groupBox3.Controls.Add(this.txtPoolRelogio);
-            this.groupBox3.Controls.Add(this.toolStrip1);
-            this.groupBox3.Location = new System.Drawing.Point(0xc0, 0x87);
-            this.groupBox3.Name = "groupBox3";
-            this.groupBox3.Size = new System.Drawing.Size(320, 0x109);
-            this.groupBox3.TabIndex = 9;
-            this.groupBox3.TabStop = false;
-            this.groupBox3.Text = "Pool de Leitura do Relógio";
+            this.tabComunicacao.Controls.Add(this.grbPoolRelogio);
+            this.tabComunicacao.Controls.Add(this.grbFirmware);
+            this.tabComunicacao.Controls.Add(this.grbComunicacao);
+            this.tabComunicacao.Location = new System.Drawing.Point(4, 0x16);
+            this.tabComunicacao.Name = "tabComunicacao";
+            this.tabComunicacao.Padding = new System.Windows.Forms.Padding(3);
+            this.tabComunicacao.Size = new System.Drawing.Size(0x20f, 0x194);
+            this.tabComunicacao.TabIndex = 0;
+            this.tabComunicacao.Text = "Comunicação";
+            this.tabComunicacao.UseVisualStyleBackColor = true;
+            this.grbPoolRelogio.Controls.Add(this.txtPoolRelogio);
+            this.grbPoolRelogio.Controls.Add(this.toolStrip1);
+            this.grbPoolRelogio.Location = new System.Drawing.Point(0xc0, 0x87);
+            this.grbPoolRelogio.Name = "grbPoolRelogio";
+            this.grbPoolRelogio.Size = new System.Drawing.Size(320, 0x109);
+            this.grbPoolRelogio.TabIndex = 9;
+            this.grbPoolRelogio.TabStop = false;
+            this.grbPoolRelogio.Text = "Pool de Leitura do Relógio";
             this.txtPoolRelogio.Location = new System.Drawing.Point(9, 0x29);
             this.txtPoolRelogio.Multiline = true;
             this.txtPoolRelogio.Name = "txtPoolRelogio";
@@ -233,18 +232,18 @@ namespace PellaRia
             this.tsbSetRelogio.Size = new System.Drawing.Size(0x17, 0x16);
             this.tsbSetRelogio.Text = "toolStripButton1";
             this.tsbSetRelogio.Click += new EventHandler(this.tsbSetRelogio_Click);
-            this.groupBox2.Controls.Add(this.txtCaminhoFirmware);
-            this.groupBox2.Controls.Add(this.btnExecuteFirmware);
-            this.groupBox2.Controls.Add(this.lblCaminhoFirmware);
-            this.groupBox2.Controls.Add(this.btnStopFirmware);
-            this.groupBox2.Controls.Add(this.btnStartFirmware);
-            this.groupBox2.Controls.Add(this.btnEnviarFirmware);
-            this.groupBox2.Location = new System.Drawing.Point(0xc0, 6);
-            this.groupBox2.Name = "groupBox2";
-            this.groupBox2.Size = new System.Drawing.Size(320, 0x7b);
-            this.groupBox2.TabIndex = 8;
-            this.groupBox2.TabStop = false;
-            this.groupBox2.Text = "Gravar Firmware";
+            this.grbFirmware.Controls.Add(this.txtCaminhoFirmware);
+            this.grbFirmware.Controls.Add(this.btnExecuteFirmware);
+            this.grbFirmware.Controls.Add(this.lblCaminhoFirmware);
+            this.grbFirmware.Controls.Add(this.btnStopFirmware);
+            this.grbFirmware.Controls.Add(this.btnStartFirmware);
+            this.grbFirmware.Controls.Add(this.btnEnviarFirmware);
+            this.grbFirmware.Location = new System.Drawing.Point(0xc0, 6);
+            this.grbFirmware.Name = "grbFirmware";
+            this.grbFirmware.Size = new System.Drawing.Size(320, 0x7b);
+            this.grbFirmware.TabIndex = 8;
+            this.grbFirmware.TabStop = false;
+            this.grbFirmware.Text = "Gravar Firmware";
             this.txtCaminhoFirmware.Location = new System.Drawing.Point(9, 0x26);
             this.txtCaminhoFirmware.Name = "txtCaminhoFirmware";
             this.txtCaminhoFirmware.Size = new System.Drawing.Size(0x12e, 20);
@@ -283,7 +282,7 @@ namespace PellaRia
             this.btnEnviarFirmware.Text = "Enviar Firmware";
             this.btnEnviarFirmware.UseVisualStyleBackColor = true;
             this.btnEnviarFirmware.Click += new EventHandler(this.btnEnviarFirmware_Click);
-            this.grbComunicacao.Controls.Add(this.groupBox1);
+            this.grbComunicacao.Controls.Add(this.grbTCPIP);
             this.grbComunicacao.Controls.Add(this.grbUSB);
             this.grbComunicacao.Controls.Add(this.grbSerial);
             this.grbComunicacao.Location = new System.Drawing.Point(3, 6);
@@ -292,24 +291,24 @@ namespace PellaRia
             this.grbComunicacao.TabIndex = 7;
             this.grbComunicacao.TabStop = false;
             this.grbComunicacao.Text = "Configuração da Comunicação";
-            this.groupBox1.Controls.Add(this.chbDHCP);
-            this.groupBox1.Controls.Add(this.txtGateway);
-            this.groupBox1.Controls.Add(this.lblGateway);
-            this.groupBox1.Controls.Add(this.txtDNS);
-            this.groupBox1.Controls.Add(this.lblDNS);
-            this.groupBox1.Controls.Add(this.txtMascara);
-            this.groupBox1.Controls.Add(this.lblMascara);
-            this.groupBox1.Controls.Add(this.txtPortaTCP);
-            this.groupBox1.Controls.Add(this.lblPortaTCP);
-            this.groupBox1.Controls.Add(this.btnConectarTCP);
-            this.groupBox1.Controls.Add(this.txtIP);
-            this.groupBox1.Controls.Add(this.lblIP);
-            this.groupBox1.Location = new System.Drawing.Point(9, 0xcf);
-            this.groupBox1.Name = "groupBox1";
-            this.groupBox1.Size = new System.Drawing.Size(0xa2, 0xb2);
-            this.groupBox1.TabIndex = 3;
-            this.groupBox1.TabStop = false;
-            this.groupBox1.Text = "TCP/IP";
+            this.grbTCPIP.Controls.Add(this.chbDHCP);
+            this.grbTCPIP.Controls.Add(this.txtGateway);
+            this.grbTCPIP.Controls.Add(this.lblGateway);
+            this.grbTCPIP.Controls.Add(this.txtDNS);
+            this.grbTCPIP.Controls.Add(this.lblDNS);
+            this.grbTCPIP.Controls.Add(this.txtMascara);
+            this.grbTCPIP.Controls.Add(this.lblMascara);
+            this.grbTCPIP.Controls.Add(this.txtPortaTCP);
+            this.grbTCPIP.Controls.Add(this.lblPortaTCP);
+            this.grbTCPIP.Controls.Add(this.btnConectarTCP);
+            this.grbTCPIP.Controls.Add(this.txtIP);
+            this.grbTCPIP.Controls.Add(this.lblIP);
+            this.grbTCPIP.Location = new System.Drawing.Point(9, 0xcf);
+            this.grbTCPIP.Name = "grbTCPIP";
+            this.grbTCPIP.Size = new System.Drawing.Size(0xa2, 0xb2);
+            this.grbTCPIP.TabIndex = 3;
+            this.grbTCPIP.TabStop = false;
+            this.grbTCPIP.Text = "TCP/IP";
             this.chbDHCP.AutoSize = true;
             this.chbDHCP.Location = new System.Drawing.Point(10, 0x99);
             this.chbDHCP.Name = "chbDHCP";
@@ -442,41 +441,41 @@ namespace PellaRia
             this.lblPorta.Size = new System.Drawing.Size(0x23, 13);
             this.lblPorta.TabIndex = 4;
             this.lblPorta.Text = "Porta:";
-            this.tabPage2.Controls.Add(this.groupBox7);
-            this.tabPage2.Controls.Add(this.groupBox6);
-            this.tabPage2.Controls.Add(this.groupBox5);
-            this.tabPage2.Controls.Add(this.groupBox4);
-            this.tabPage2.Location = new System.Drawing.Point(4, 0x16);
-            this.tabPage2.Name = "tabPage2";
-            this.tabPage2.Padding = new System.Windows.Forms.Padding(3);
-            this.tabPage2.Size = new System.Drawing.Size(0x20f, 0x194);
-            this.tabPage2.TabIndex = 1;
-            this.tabPage2.Text = "Outros Testes";
-            this.tabPage2.UseVisualStyleBackColor = true;
-            this.groupBox7.Controls.Add(this.button7);
-            this.groupBox7.Controls.Add(this.button6);
-            this.groupBox7.Controls.Add(this.btPreset);
-            this.groupBox7.Controls.Add(this.button3);
-            this.groupBox7.Location = new System.Drawing.Point(0x10b, 0xcb);
-            this.groupBox7.Name = "groupBox7";
-            this.groupBox7.Size = new System.Drawing.Size(0xf4, 0xbc);
-            this.groupBox7.TabIndex = 3;
-            this.groupBox7.TabStop = false;
-            this.groupBox7.Text = "Bombas -> Bicos";
-            this.button7.Location = new System.Drawing.Point(0x86, 0x29);
-            this.button7.Name = "button7";
-            this.button7.Size = new System.Drawing.Size(0x68, 0x17);
-            this.button7.TabIndex = 8;
-            this.button7.Text = "Get Status Bico 2";
-            this.button7.UseVisualStyleBackColor = true;
-            this.button7.Click += new EventHandler(this.button7_Click);
-            this.button6.Location = new System.Drawing.Point(0x2a, 0x56);
-            this.button6.Name = "button6";
-            this.button6.Size = new System.Drawing.Size(0x9f, 0x17);
-            this.button6.TabIndex = 7;
-            this.button6.Text = "Get Status Todos Bicos";
-            this.button6.UseVisualStyleBackColor = true;
-            this.button6.Click += new EventHandler(this.button6_Click);
+            this.tabOutrosTestes.Controls.Add(this.grbBicos);
+            this.tabOutrosTestes.Controls.Add(this.grbConfiguracoes);
+            this.tabOutrosTestes.Controls.Add(this.grbAbastecimentos);
+            this.tabOutrosTestes.Controls.Add(this.grbStatus);
+            this.tabOutrosTestes.Location = new System.Drawing.Point(4, 0x16);
+            this.tabOutrosTestes.Name = "tabOutrosTestes";
+            this.tabOutrosTestes.Padding = new System.Windows.Forms.Padding(3);
+            this.tabOutrosTestes.Size = new System.Drawing.Size(0x20f, 0x194);
+            this.tabOutrosTestes.TabIndex = 1;
+            this.tabOutrosTestes.Text = "Outros Testes";
+            this.tabOutrosTestes.UseVisualStyleBackColor = true;
+            this.grbBicos.Controls.Add(this.btnStatusBico2);
+            this.grbBicos.Controls.Add(this.btnStatusTodosBicos);
+            this.grbBicos.Controls.Add(this.btPreset);
+            this.grbBicos.Controls.Add(this.btnStatusBico1);
+            this.grbBicos.Location = new System.Drawing.Point(0x10b, 0xcb);
+            this.grbBicos.Name = "grbBicos";
+            this.grbBicos.Size = new System.Drawing.Size(0xf4, 0xbc);
+            this.grbBicos.TabIndex = 3;
+            this.grbBicos.TabStop = false;
+            this.grbBicos.Text = "Bombas -> Bicos";
+            this.btnStatusBico2.Location = new System.Drawing.Point(0x86, 0x29);
+            this.btnStatusBico2.Name = "btnStatusBico2";
+            this.btnStatusBico2.Size = new System.Drawing.Size(0x68, 0x17);
+            this.btnStatusBico2.TabIndex = 8;
+            this.btnStatusBico2.Text = "Get Status Bico 2";
+            this.btnStatusBico2.UseVisualStyleBackColor = true;
+            this.btnStatusBico2.Click += new EventHandler(this.btnStatusBico2_Click);
+            this.btnStatusTodosBicos.Location = new System.Drawing.Point(0x2a, 0x56);
+            this.btnStatusTodosBicos.Name = "btnStatusTodosBicos";
+            this.btnStatusTodosBicos.Size = new System.Drawing.Size(0x9f, 0x17);
+            this.btnStatusTodosBicos.TabIndex = 7;
+            this.btnStatusTodosBicos.Text = "Get Status Todos Bicos";
+            this.btnStatusTodosBicos.UseVisualStyleBackColor = true;
+            this.btnStatusTodosBicos.Click += new EventHandler(this.btnStatusTodosBicos_Click);
             this.btPreset.Location = new System.Drawing.Point(0x2a, 0x81);
             this.btPreset.Name = "btPreset";
             this.btPreset.Size = new System.Drawing.Size(0x9f, 0x17);
@@ -484,34 +483,34 @@ namespace PellaRia
             this.btPreset.Text = "Preset Valor";
             this.btPreset.UseVisualStyleBackColor = true;
             this.btPreset.Click += new EventHandler(this.btPreset_Click);
-            this.button3.Location = new System.Drawing.Point(6, 0x29);
-            this.button3.Name = "button3";
-            this.button3.Size = new System.Drawing.Size(0x68, 0x17);
-            this.button3.TabIndex = 5;
-            this.button3.Text = "Get Status Bico 1";
-            this.button3.UseVisualStyleBackColor = true;
-            this.button3.Click += new EventHandler(this.button3_Click);
-            this.groupBox6.Controls.Add(this.button4);
-            this.groupBox6.Location = new System.Drawing.Point(0x10b, 6);
-            this.groupBox6.Name = "groupBox6";
-            this.groupBox6.Size = new System.Drawing.Size(0xf4, 0xbc);
-            this.groupBox6.TabIndex = 2;
-            this.groupBox6.TabStop = false;
-            this.groupBox6.Text = "Configurações";
-            this.button4.Location = new System.Drawing.Point(0x2a, 0x2b);
-            this.button4.Name = "button4";
-            this.button4.Size = new System.Drawing.Size(0x9f, 0x17);
-            this.button4.TabIndex = 6;
-            this.button4.Text = "Get Config. SMTP";
-            this.button4.UseVisualStyleBackColor = true;
-            this.button4.Click += new EventHandler(this.button4_Click);
-            this.groupBox5.Controls.Add(this.btnAbsPAF);
-            this.groupBox5.Location = new System.Drawing.Point(6, 0xcb);
-            this.groupBox5.Name = "groupBox5";
-            this.groupBox5.Size = new System.Drawing.Size(0xf4, 0xbc);
-            this.groupBox5.TabIndex = 1;
-            this.groupBox5.TabStop = false;
-            this.groupBox5.Text = "Abastecimentos";
+            this.btnStatusBico1.Location = new System.Drawing.Point(6, 0x29);
+            this.btnStatusBico1.Name = "btnStatusBico1";
+            this.btnStatusBico1.Size = new System.Drawing.Size(0x68, 0x17);
+            this.btnStatusBico1.TabIndex = 5;
+            this.btnStatusBico1.Text = "Get Status Bico 1";
+            this.btnStatusBico1.UseVisualStyleBackColor = true;
+            this.btnStatusBico1.Click += new EventHandler(this.btnStatusBico1_Click);
+            this.grbConfiguracoes.Controls.Add(this.btnConfigSMTP);
+            this.grbConfiguracoes.Location = new System.Drawing.Point(0x10b, 6);
+            this.grbConfiguracoes.Name = "grbConfiguracoes";
+            this.grbConfiguracoes.Size = new System.Drawing.Size(0xf4, 0xbc);
+            this.grbConfiguracoes.TabIndex = 2;
+            this.grbConfiguracoes.TabStop = false;
+            this.grbConfiguracoes.Text = "Configurações";
+            this.btnConfigSMTP.Location = new System.Drawing.Point(0x2a, 0x2b);
+            this.btnConfigSMTP.Name = "btnConfigSMTP";
+            this.btnConfigSMTP.Size = new System.Drawing.Size(0x9f, 0x17);
+            this.btnConfigSMTP.TabIndex = 6;
+            this.btnConfigSMTP.Text = "Get Config. SMTP";
+            this.btnConfigSMTP.UseVisualStyleBackColor = true;
+            this.btnConfigSMTP.Click += new EventHandler(this.btnConfigSMTP_Click);
+            this.grbAbastecimentos.Controls.Add(this.btnAbsPAF);
+            this.grbAbastecimentos.Location = new System.Drawing.Point(6, 0xcb);
+            this.grbAbastecimentos.Name = "grbAbastecimentos";
+            this.grbAbastecimentos.Size = new System.Drawing.Size(0xf4, 0xbc);
+            this.grbAbastecimentos.TabIndex = 1;
+            this.grbAbastecimentos.TabStop = false;
+            this.grbAbastecimentos.Text = "Abastecimentos";
             this.btnAbsPAF.Location = new System.Drawing.Point(0x24, 0x29);
             this.btnAbsPAF.Name = "btnAbsPAF";
             this.btnAbsPAF.Size = new System.Drawing.Size(0x9f, 0x17);
@@ -519,28 +518,28 @@ namespace PellaRia
             this.btnAbsPAF.Text = "Get Abastecimentos PAFECF";
             this.btnAbsPAF.UseVisualStyleBackColor = true;
             this.btnAbsPAF.Click += new EventHandler(this.btnAbsPAF_Click);
-            this.groupBox4.Controls.Add(this.button5);
-            this.groupBox4.Controls.Add(this.button1);
-            this.groupBox4.Location = new System.Drawing.Point(6, 6);
-            this.groupBox4.Name = "groupBox4";
-            this.groupBox4.Size = new System.Drawing.Size(0xf4, 0xbc);
-            this.groupBox4.TabIndex = 0;
-            this.groupBox4.TabStop = false;
-            this.groupBox4.Text = "Status";
-            this.button5.Location = new System.Drawing.Point(0x24, 0x55);
-            this.button5.Name = "button5";
-            this.button5.Size = new System.Drawing.Size(0x9f, 0x17);
-            this.button5.TabIndex = 4;
-            this.button5.Text = "Get Versão Hardware";
-            this.button5.UseVisualStyleBackColor = true;
-            this.button5.Click += new EventHandler(this.button5_Click);
-            this.button1.Location = new System.Drawing.Point(0x24, 0x2b);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(0x9f, 0x17);
-            this.button1.TabIndex = 3;
-            this.button1.Text = "Communication Test";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new EventHandler(this.button1_Click);
+            this.grbStatus.Controls.Add(this.btnVersaoHardware);
+            this.grbStatus.Controls.Add(this.btnTestarComunicacao);
+            this.grbStatus.Location = new System.Drawing.Point(6, 6);
+            this.grbStatus.Name = "grbStatus";
+            this.grbStatus.Size = new System.Drawing.Size(0xf4, 0xbc);
+            this.grbStatus.TabIndex = 0;
+            this.grbStatus.TabStop = false;
+            this.grbStatus.Text = "Status";
+            this.btnVersaoHardware.Location = new System.Drawing.Point(0x24, 0x55);
+            this.btnVersaoHardware.Name = "btnVersaoHardware";
+            this.btnVersaoHardware.Size = new System.Drawing.Size(0x9f, 0x17);
+            this.btnVersaoHardware.TabIndex = 4;
+            this.btnVersaoHardware.Text = "Get Versão Hardware";
+            this.btnVersaoHardware.UseVisualStyleBackColor = true;
+            this.btnVersaoHardware.Click += new EventHandler(this.btnVersaoHardware_Click);
+            this.btnTestarComunicacao.Location = new System.Drawing.Point(0x24, 0x2b);
+            this.btnTestarComunicacao.Name = "btnTestarComunicacao";
+            this.btnTestarComunicacao.Size = new System.Drawing.Size(0x9f, 0x17);
+            this.btnTestarComunicacao.TabIndex = 3;
+            this.btnTestarComunicacao.Text = "Communication Test";
+            this.btnTestarComunicacao.UseVisualStyleBackColor = true;
+            this.btnTestarComunicacao.Click += new EventHandler(this.btnTestarComunicacao_Click);
             base.AutoScaleDimensions = new SizeF(6f, 13f);
             base.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             base.ClientSize = new System.Drawing.Size(0x22b, 0x1bc);
@@ -551,25 +550,25 @@ namespace PellaRia
             this.Text = "Exemplo C#";
             base.Load += new EventHandler(this.Home_Load);
             this.tabControl1.ResumeLayout(false);
-            this.tabPage1.ResumeLayout(false);
-            this.groupBox3.ResumeLayout(false);
-            this.groupBox3.PerformLayout();
+            this.tabComunicacao.ResumeLayout(false);
+            this.grbPoolRelogio.ResumeLayout(false);
+            this.grbPoolRelogio.PerformLayout();
             this.toolStrip1.ResumeLayout(false);
             this.toolStrip1.PerformLayout();
-            this.groupBox2.ResumeLayout(false);
-            this.groupBox2.PerformLayout();
+            this.grbFirmware.ResumeLayout(false);
+            this.grbFirmware.PerformLayout();
             this.grbComunicacao.ResumeLayout(false);
-            this.groupBox1.ResumeLayout(false);
-            this.groupBox1.PerformLayout();
+            this.grbTCPIP.ResumeLayout(false);
+            this.grbTCPIP.PerformLayout();
             this.grbUSB.ResumeLayout(false);
             this.grbUSB.PerformLayout();
             this.grbSerial.ResumeLayout(false);
             this.grbSerial.PerformLayout();
-            this.tabPage2.ResumeLayout(false);
-            this.groupBox7.ResumeLayout(false);
-            this.groupBox6.ResumeLayout(false);
-            this.groupBox5.ResumeLayout(false);
-            this.groupBox4.ResumeLayout(false);
+            this.tabOutrosTestes.ResumeLayout(false);
+            this.grbBicos.ResumeLayout(false);
+            this.grbConfiguracoes.ResumeLayout(false);
+            this.grbAbastecimentos.ResumeLayout(false);
+            this.grbStatus.ResumeLayout(false);
             base.ResumeLayout(false);
         }
 
@@ -580,13 +579,13 @@ namespace PellaRia
                 // This text is shown when GetAbsPAFECF returns null. Otherwise it is replaced by
                 // the record laid out with tabs, with amounts to two decimals and the date as
                 // dd/MM/yyyy HH:mm:ss.
-                string str = "Nenhum abastecimento.";
+                string mensagem = "Nenhum abastecimento.";
                 Abastecimento abastecimentoPAFECF = this.exemplo.GetAbsPAFECF();
                 if (abastecimentoPAFECF != null)
                 {
-                    str = string.Format("Bico:\t\t{0}\nValor Abast.:\t{1:N2}\nLitros Abast:\t{2:N2}\nValor Uni:\t\t{3:N2}\nIni. Litros:\t\t{4}\nEnc. Litros:\t{5}\nData:\t\t{6:dd/MM/yyyy HH:mm:ss}\nFuncionário:\t{7}\nCliente:\t\t{8}\nVeículo:\t\t{9}\nMotorista:\t\t{10}\nEndereço:\t\t{11}\nStatus:\t\t{12}", new object[] { abastecimentoPAFECF.Bico.Numero, abastecimentoPAFECF.ValorAbastecido, abastecimentoPAFECF.LitrosAbastecidos, abastecimentoPAFECF.ValorPorLitro, abastecimentoPAFECF.Bico.EncerranteLitroInicial, abastecimentoPAFECF.Bico.EncerranteLitro, abastecimentoPAFECF.DataHora, abastecimentoPAFECF.CartaoFuncionario.Endereco, abastecimentoPAFECF.CartaoCliente.Endereco, abastecimentoPAFECF.CartaoVeiculo.Endereco, abastecimentoPAFECF.CartaoMotorista.Endereco, abastecimentoPAFECF.Endereco, abastecimentoPAFECF.Status.ToString() });
+                    mensagem = string.Format("Bico:\t\t{0}\nValor Abast.:\t{1:N2}\nLitros Abast:\t{2:N2}\nValor Uni:\t\t{3:N2}\nIni. Litros:\t\t{4}\nEnc. Litros:\t{5}\nData:\t\t{6:dd/MM/yyyy HH:mm:ss}\nFuncionário:\t{7}\nCliente:\t\t{8}\nVeículo:\t\t{9}\nMotorista:\t\t{10}\nEndereço:\t\t{11}\nStatus:\t\t{12}", new object[] { abastecimentoPAFECF.Bico.Numero, abastecimentoPAFECF.ValorAbastecido, abastecimentoPAFECF.LitrosAbastecidos, abastecimentoPAFECF.ValorPorLitro, abastecimentoPAFECF.Bico.EncerranteLitroInicial, abastecimentoPAFECF.Bico.EncerranteLitro, abastecimentoPAFECF.DataHora, abastecimentoPAFECF.CartaoFuncionario.Endereco, abastecimentoPAFECF.CartaoCliente.Endereco, abastecimentoPAFECF.CartaoVeiculo.Endereco, abastecimentoPAFECF.CartaoMotorista.Endereco, abastecimentoPAFECF.Endereco, abastecimentoPAFECF.Status.ToString() });
                 }
-                MessageBox.Show(str, "Abastecimento PAFECF");
+                MessageBox.Show(mensagem, "Abastecimento PAFECF");
             }
             catch (Exception exception)
             {
@@ -660,7 +659,7 @@ namespace PellaRia
             }
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void btnTestarComunicacao_Click(object sender, EventArgs e)
         {
             try
             {
@@ -672,18 +671,18 @@ namespace PellaRia
             }
         }
 
-        private void button3_Click(object sender, EventArgs e)
+        private void btnStatusBico1_Click(object sender, EventArgs e)
         {
             try
             {
                 // When the nozzle query returns null, an empty message box is still shown.
-                string str = "";
-                Bico statusBico = this.exemplo.GetStatusBico(1);
-                if (statusBico != null)
+                string mensagem = "";
+                Bico bico = this.exemplo.GetStatusBico(1);
+                if (bico != null)
                 {
-                    str = string.Format("Status:\t{0}\nCartão:\t{1}", statusBico.Status.ToString(), statusBico.Cartao.Codigo);
+                    mensagem = string.Format("Status:\t{0}\nCartão:\t{1}", bico.Status.ToString(), bico.Cartao.Codigo);
                 }
-                MessageBox.Show(str, "Status Bico 1");
+                MessageBox.Show(mensagem, "Status Bico 1");
             }
             catch (Exception exception)
             {
@@ -691,13 +690,13 @@ namespace PellaRia
             }
         }
 
-        private void button4_Click(object sender, EventArgs e)
+        private void btnConfigSMTP_Click(object sender, EventArgs e)
         {
             try
             {
-                SConfiguracaoEmail configuracaoServidorSMTPTest = this.exemplo.GetConfiguracaoServidorSMTPTest();
+                SConfiguracaoEmail configuracaoSMTP = this.exemplo.GetConfiguracaoServidorSMTPTest();
                 // No null check is made on the returned configuration before its fields are read.
-                MessageBox.Show(string.Format("Servidor: {0}\nPorta: {1}", configuracaoServidorSMTPTest.Endereco, configuracaoServidorSMTPTest.Porta), "Servidor SMTP");
+                MessageBox.Show(string.Format("Servidor: {0}\nPorta: {1}", configuracaoSMTP.Endereco, configuracaoSMTP.Porta), "Servidor SMTP");
             }
             catch (Exception exception)
             {
@@ -705,17 +704,17 @@ namespace PellaRia
             }
         }
 
-        private void button5_Click(object sender, EventArgs e)
+        private void btnVersaoHardware_Click(object sender, EventArgs e)
         {
             try
             {
-                string str = "";
-                Concentrador versaoConcentradorTest = this.exemplo.GetVersaoConcentradorTest();
-                if (versaoConcentradorTest != null)
+                string mensagem = "";
+                Concentrador concentrador = this.exemplo.GetVersaoConcentradorTest();
+                if (concentrador != null)
                 {
-                    str = string.Format("Número Série:\t{0}\nVersão Firmware:\t{1}\nVersão Protocolo:\t{2}", versaoConcentradorTest.NumeroSerie, versaoConcentradorTest.FirmwareAplicativo, versaoConcentradorTest.Protocolo);
+                    mensagem = string.Format("Número Série:\t{0}\nVersão Firmware:\t{1}\nVersão Protocolo:\t{2}", concentrador.NumeroSerie, concentrador.FirmwareAplicativo, concentrador.Protocolo);
                 }
-                MessageBox.Show(str, "Hardware");
+                MessageBox.Show(mensagem, "Hardware");
             }
             catch (Exception exception)
             {
@@ -723,29 +722,29 @@ namespace PellaRia
             }
         }
 
-        private void button6_Click(object sender, EventArgs e)
+        private void btnStatusTodosBicos_Click(object sender, EventArgs e)
         {
             try
             {
-                string str = "";
+                string mensagem = "";
                 string statusTodosBicos = this.exemplo.GetStatusTodosBicos();
                 if (statusTodosBicos != null)
                 {
-                    str = statusTodosBicos;
+                    mensagem = statusTodosBicos;
                     // A result of 32 characters or fewer is shown as it is. A longer one is broken
                     // into lines of 32: 70 characters give lines of 32, 32 and 6.
                     if (statusTodosBicos.Length > 0x20)
                     {
                         bool primeiro = true;
-                        str = "";
+                        mensagem = "";
                         while (true)
                         {
                             if (!primeiro)
                             {
-                                str = str + "\n";
+                                mensagem = mensagem + "\n";
                             }
-                            string str2 = (statusTodosBicos.Length >= 0x20) ? statusTodosBicos.Substring(0, 0x20) : statusTodosBicos;
-                            str = str + str2;
+                            string linha = (statusTodosBicos.Length >= 0x20) ? statusTodosBicos.Substring(0, 0x20) : statusTodosBicos;
+                            mensagem = mensagem + linha;
                             primeiro = false;
                             // The last chunk ends the loop, so 64 characters give two lines and
                             // no empty one after them.
@@ -754,11 +753,11 @@ namespace PellaRia
                                 break;
                             }
                             // Drops the chunk just appended.
-                            statusTodosBicos = statusTodosBicos.Substring(str2.Length);
+                            statusTodosBicos = statusTodosBicos.Substring(linha.Length);
                         }
                     }
                 }
-                MessageBox.Show(str, "Status Todos Bicos");
+                MessageBox.Show(mensagem, "Status Todos Bicos");
             }
             catch (Exception exception)
             {
@@ -766,17 +765,17 @@ namespace PellaRia
             }
         }
 
-        private void button7_Click(object sender, EventArgs e)
+        private void btnStatusBico2_Click(object sender, EventArgs e)
         {
             try
             {
-                string str = "";
-                Bico statusBico = this.exemplo.GetStatusBico(2);
-                if (statusBico != null)
+                string mensagem = "";
+                Bico bico = this.exemplo.GetStatusBico(2);
+                if (bico != null)
                 {
-                    str = string.Format("Status:\t{0}\nCartão:\t{1}", statusBico.Status.ToString(), statusBico.Cartao.Codigo);
+                    mensagem = string.Format("Status:\t{0}\nCartão:\t{1}", bico.Status.ToString(), bico.Cartao.Codigo);
                 }
-                MessageBox.Show(str, "Status Bico 2");
+                MessageBox.Show(mensagem, "Status Bico 2");
             }
             catch (Exception exception)
             {
@@ -808,13 +807,13 @@ namespace PellaRia
         {
             try
             {
-                DateTime relogioConcentradorTest = this.exemplo.GetRelogioConcentradorTest();
+                DateTime dataHora = this.exemplo.GetRelogioConcentradorTest();
                 // A reading is skipped when it is the default DateTime, whatever the culture.
-                if (relogioConcentradorTest != default(DateTime))
+                if (dataHora != default(DateTime))
                 {
                     // Each reading is appended, so the text grows until the refresh button clears
                     // it.
-                    this.txtPoolRelogio.Text = this.txtPoolRelogio.Text + string.Format("Data :{0}. \r\n", relogioConcentradorTest);
+                    this.txtPoolRelogio.Text = this.txtPoolRelogio.Text + string.Format("Data :{0}. \r\n", dataHora);
                 }
             }
             catch (Exception exception)
