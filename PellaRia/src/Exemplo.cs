@@ -433,7 +433,7 @@ namespace PellaRia
             }
         }
 
-        public void GetCadastroDeCartaoTest1()
+        public void GetCadastroDeCartaoPorEnderecoTest()
         {
             try
             {
@@ -459,7 +459,7 @@ namespace PellaRia
             }
         }
 
-        public void DeletaRegistroDeCartaoTest1()
+        public void DeletaRegistroDeCartaoPorEnderecoTest()
         {
             try
             {
@@ -471,7 +471,7 @@ namespace PellaRia
             }
         }
 
-        public void DeletaRegistroDeCArtaoTest()
+        public void DeletaRegistroDeCartaoPorTipoTest()
         {
             try
             {
